@@ -221,7 +221,7 @@ namespace Telerik.Lists.WebControls.Admin
             var modeControl = (ControlPanel)(IControlPanel)this.ControlPanel;
             // The CSS marker is set only when the button is a LinkButton; other button types keep
             // their own styling.
-            if (ctnCommandPanel.AllListsButton is LinkButton && modeControl.Mode == ControlPanel.DisplayMode.AllLists)
+            if (ctnCommandPanel.AllListsButton is LinkButton && modeControl.Mode == Admin.ControlPanel.DisplayMode.AllLists)
             {
                 ((LinkButton)ctnCommandPanel.AllListsButton).CssClass = "sel";
             }
@@ -348,10 +348,10 @@ namespace Telerik.Lists.WebControls.Admin
 			switch (e.CommandName)
 			{
 				case "ShowAllLists":
-					panel.Mode = ControlPanel.DisplayMode.AllLists;
+					panel.Mode = Admin.ControlPanel.DisplayMode.AllLists;
 					break;
 				case "ShowPermissions":
-					panel.Mode = ControlPanel.DisplayMode.Permissions;
+					panel.Mode = Admin.ControlPanel.DisplayMode.Permissions;
 					break;
 			}
 

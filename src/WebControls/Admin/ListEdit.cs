@@ -375,9 +375,9 @@ namespace Telerik.Lists.WebControls.Admin
                     // The delete command is skipped unless the user holds at least one of delete,
                     // modify, or create on this list, matching the rule that shows the buttons
                     // panel.
-                    if (!Host.Manager.GetPermission(Security.Permissions.CrudRights.Delete).CheckDemand()
-                        && !Host.Manager.GetPermission(Security.Permissions.CrudRights.Modify).CheckDemand()
-                        && !Host.Manager.GetPermission(this.listId, Security.Permissions.CrudRights.Create).CheckDemand())
+                    if (!Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Delete).CheckDemand()
+                        && !Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Modify).CheckDemand()
+                        && !Host.Manager.GetPermission(this.listId, Telerik.Security.Permissions.CrudRights.Create).CheckDemand())
                     {
                         break;
                     }
@@ -393,7 +393,7 @@ namespace Telerik.Lists.WebControls.Admin
                 case "moveUp":
                     // Moving requires global modify or create on this particular list, the same
                     // rule that enables the arrows in ItemDataBound.
-                    if (!Host.Manager.GetPermission(Security.Permissions.CrudRights.Modify).CheckDemand() && !Host.Manager.GetPermission(this.listId, Security.Permissions.CrudRights.Create).CheckDemand())
+                    if (!Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Modify).CheckDemand() && !Host.Manager.GetPermission(this.listId, Telerik.Security.Permissions.CrudRights.Create).CheckDemand())
                     {
                         break;
                     }
@@ -404,7 +404,7 @@ namespace Telerik.Lists.WebControls.Admin
                     Message1.Message = String.Format(Telerik.Lists.Resources.Messages.ItemMoveUp_Message, Host.Manager.GetListItem(new Guid(e.CommandArgument.ToString())).Headline);
                     break;
                 case "moveDown":
-                    if (!Host.Manager.GetPermission(Security.Permissions.CrudRights.Modify).CheckDemand() && !Host.Manager.GetPermission(this.listId, Security.Permissions.CrudRights.Create).CheckDemand())
+                    if (!Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Modify).CheckDemand() && !Host.Manager.GetPermission(this.listId, Telerik.Security.Permissions.CrudRights.Create).CheckDemand())
                     {
                         break;
                     }
@@ -452,8 +452,8 @@ namespace Telerik.Lists.WebControls.Admin
 
                 // The link stays enabled by default when the user has rights but the item id is
                 // empty; without rights it is explicitly disabled.
-                if (Host.Manager.GetPermission(this.listId, Security.Permissions.CrudRights.Create).CheckDemand()
-                    || Host.Manager.GetPermission(Security.Permissions.CrudRights.Modify).CheckDemand())
+                if (Host.Manager.GetPermission(this.listId, Telerik.Security.Permissions.CrudRights.Create).CheckDemand()
+                    || Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Modify).CheckDemand())
                 {
                     if (((IListItem)e.Item.DataItem).ID != Guid.Empty)
                     {
@@ -473,8 +473,8 @@ namespace Telerik.Lists.WebControls.Admin
                 ((IButtonControl)up).CommandArgument = ((IListItem)e.Item.DataItem).ID.ToString();
                 ((IButtonControl)down).CommandArgument = ((IListItem)e.Item.DataItem).ID.ToString();
 
-                if (Host.Manager.GetPermission(Security.Permissions.CrudRights.Modify).CheckDemand()
-                    || Host.Manager.GetPermission(this.listId, Security.Permissions.CrudRights.Create).CheckDemand())
+                if (Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Modify).CheckDemand()
+                    || Host.Manager.GetPermission(this.listId, Telerik.Security.Permissions.CrudRights.Create).CheckDemand())
                 {
 
                     // The first row has nothing above it, so its up arrow is disabled.
@@ -511,9 +511,9 @@ namespace Telerik.Lists.WebControls.Admin
 
                 // The panel is hidden only when the user has none of modify, delete, or create on
                 // this list.
-                if (!Host.Manager.GetPermission(Security.Permissions.CrudRights.Modify).CheckDemand()
-                    && !Host.Manager.GetPermission(Security.Permissions.CrudRights.Delete).CheckDemand()
-                    && !Host.Manager.GetPermission(this.listId, Security.Permissions.CrudRights.Create).CheckDemand())
+                if (!Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Modify).CheckDemand()
+                    && !Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Delete).CheckDemand()
+                    && !Host.Manager.GetPermission(this.listId, Telerik.Security.Permissions.CrudRights.Create).CheckDemand())
                 {
                     buttonsControl.Visible = false;
                 }
@@ -533,8 +533,8 @@ namespace Telerik.Lists.WebControls.Admin
                     throw new Exception("Can't find in repeater header template required HyperLink 'addNewListItemButton'!");
                 linkAddNewItem.NavigateUrl = this.CreateHostViewCommand<ListItemInsert<AllListsView>>(listId.ToString());
 
-                if (Host.Manager.GetPermission(Security.Permissions.CrudRights.Modify).CheckDemand()
-                    || Host.Manager.GetPermission(this.listId, Security.Permissions.CrudRights.Create).CheckDemand())
+                if (Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Modify).CheckDemand()
+                    || Host.Manager.GetPermission(this.listId, Telerik.Security.Permissions.CrudRights.Create).CheckDemand())
                 {
                     linkAddNewItem.Visible = true;
                 }
@@ -549,8 +549,8 @@ namespace Telerik.Lists.WebControls.Admin
                 HyperLink linkAddNewItem2 = (HyperLink)e.Item.FindControl("addNewListItemButton2");
                 if (linkAddNewItem2 != null)
                 {
-                    if (Host.Manager.GetPermission(this.listId, Security.Permissions.CrudRights.Create).CheckDemand()
-                        || Host.Manager.GetPermission(Security.Permissions.CrudRights.Modify).CheckDemand())
+                    if (Host.Manager.GetPermission(this.listId, Telerik.Security.Permissions.CrudRights.Create).CheckDemand()
+                        || Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Modify).CheckDemand())
                     {
                         // The second add link appears only after at least one item row has been
                         // bound, so an empty list shows only the header link.

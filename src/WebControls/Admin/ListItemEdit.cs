@@ -305,7 +305,7 @@ namespace Telerik.Lists.WebControls.Admin
             item.Content = Telerik.Cms.Web.LinkParser.UnresolveLinks(Content.Content);
             // Demand throws when the user lacks modify rights, so nothing is saved; the field
             // changes above stay only on the in-memory item.
-            Host.Manager.GetPermission(Security.Permissions.CrudRights.Modify).Demand();
+            Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Modify).Demand();
             Host.Manager.SaveListItem(item);
             // After saving, the user returns to the overview of the parent list, which was taken
             // from the item in InitializeControls.

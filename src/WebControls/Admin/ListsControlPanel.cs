@@ -183,25 +183,15 @@ namespace Telerik.Lists.WebControls.Admin
 		/// <returns>The Command Panel for this control panel</returns>
 		protected virtual ICommandPanel CreateListsCommandPanel()
 		{
-			// Each command pairs ViewModeKey and Route with a detail mode constant. The constant
-			// values must stay equal to the keys the views were registered with.
-			CommandPanel commandPanel = new CommandPanel();
-			commandPanel.Name = "ListsPanel";
-			commandPanel.AddCommand(
-							 this.ViewModeKey,
-							 Route,
-							 ListsControlPanel.DM_AllLists,
-							 Resources.Messages.CommandPanel_AllLists_Title,
-							 Resources.Messages.CommandPanel_AllLists_Desc,
-							 "sf_CmdPnl_AllLists");
-			commandPanel.AddCommand(
-							 this.ViewModeKey,
-							 Route,
-							 ListsControlPanel.DM_Permissions,
-							 Resources.Messages.CommandPanel_Permissions_Title,
-							 Resources.Messages.CommandPanel_Permissions_Desc,
-							 "sf_CmdPnl_Permissions");
-			return commandPanel;
+			return new ListsCommandPanel(this);
+		}
+
+		/// <summary>
+		/// Hands the lists command panel to the host.
+		/// </summary>
+		protected override ICommandPanel[] CreateCommandPanels()
+		{
+			return new ICommandPanel[] { this.CreateListsCommandPanel() };
 		}
 		#endregion Overridden Virtual Methods 
 	}
