@@ -1,0 +1,13 @@
+<%@ Page Language="C#" %>
+<!DOCTYPE html>
+<html>
+<head><title>Lists example site</title></head>
+<body>
+  <h1>Lists example site</h1>
+  <p><% if (User.Identity.IsAuthenticated) { %>Signed in as <%= Server.HtmlEncode(User.Identity.Name) %>.
+    <a href="Login.aspx?signout=1">Sign out</a><% } else { %><a href="Login.aspx">Sign in</a><% } %></p>
+  <ul>
+    <li><a href="Sitefinity/Admin/Modules.aspx?module=Lists">Lists module (admin)</a></li>
+  </ul>
+</body>
+</html>
