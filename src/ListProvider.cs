@@ -185,7 +185,10 @@ namespace Telerik.Lists
                 int index = 0;
 				// Only item rows whose ParentID matches this list's ID are returned here, so items
 				// pointing at a list absent from the NamedLists table are never imported.
-				foreach (DataRow itemRow in listRow.GetChildRows("NamedListItems"))
+				// GetChildRows ignores the DefaultView sort, so the rows are put in Ordinal order here.
+				DataRow[] itemRows = listRow.GetChildRows("NamedListItems");
+				Array.Sort(itemRows, delegate(DataRow a, DataRow b) { return Convert.ToInt32(a["Ordinal"]).CompareTo(Convert.ToInt32(b["Ordinal"])); });
+				foreach (DataRow itemRow in itemRows)
 				{
 					IListItem item = this.CreateListItem(list.ID);
 					item.ID = (System.Guid)itemRow["ID"];
@@ -195,7 +198,7 @@ namespace Telerik.Lists
 					item.Content = (string)itemRow["Content"];
 					item.Headline = (string)itemRow["Headline"];
 					// Ordinals are renumbered from zero within each list in the order the child
-					// rows come back, so gaps or duplicates in the imported Ordinal column do not
+					// rows are sorted, so gaps or duplicates in the imported Ordinal column do not
 					// carry over. For example, imported ordinals 3, 7 and 7 become 0, 1 and 2.
 					item.Ordinal = index++;
 					this.SaveListItem(item);
