@@ -31,6 +31,16 @@ namespace Telerik.Lists.Tests
 
         public string Html { get; private set; }
 
+        /// <summary>The exception message of an ASP.NET error page, else null.</summary>
+        public string Error
+        {
+            get
+            {
+                Match m = Regex.Match(this.Html ?? string.Empty, "<h2 class=\"exceptionMessage\">(.*?)</h2>", RegexOptions.Singleline);
+                return m.Success ? HttpUtility.HtmlDecode(m.Groups[1].Value) : null;
+            }
+        }
+
         /// <summary>Gets a page; a relative path is taken from the site root ("~/" allowed).</summary>
         public HttpStatusCode Get(string path)
         {

@@ -19,7 +19,8 @@ namespace Telerik.Lists.Tests
             SiteClient browser = this.site.NewClient();
             Assert.True(browser.SignIn("admin", "admin"));
 
-            Assert.Equal(HttpStatusCode.OK, browser.Get("Sitefinity/Admin/Modules.aspx?module=Lists"));
+            HttpStatusCode status = browser.Get("Sitefinity/Admin/Modules.aspx?module=Lists");
+            Assert.True(status == HttpStatusCode.OK, status + ": " + browser.Error);
         }
 
         [Fact]

@@ -7,10 +7,15 @@
     {
         base.OnInit(e);
         Control control = new Telerik.Lists.ListModule().CreateControlPanel(this);
+        control.ID = "panel";
         main.Controls.Add(control);
         panel = (Telerik.Web.IControlPanel)control;
+        int i = 0;
         foreach (Telerik.Web.ICommandPanel command in panel.CommandPanels)
+        {
+            ((Control)command).ID = "command" + i++;
             side.Controls.Add((Control)command);
+        }
     }
 
     protected override void OnPreRender(EventArgs e)
