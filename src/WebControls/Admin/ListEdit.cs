@@ -549,6 +549,7 @@ namespace Telerik.Lists.WebControls.Admin
                 HyperLink linkAddNewItem2 = (HyperLink)e.Item.FindControl("addNewListItemButton2");
                 if (linkAddNewItem2 != null)
                 {
+                    linkAddNewItem2.NavigateUrl = this.CreateHostViewCommand<ListItemInsert<AllListsView>>(listId.ToString());
                     if (Host.Manager.GetPermission(this.listId, Telerik.Security.Permissions.CrudRights.Create).CheckDemand()
                         || Host.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Modify).CheckDemand())
                     {
