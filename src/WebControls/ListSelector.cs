@@ -55,7 +55,8 @@ namespace Telerik.Lists.WebControls
 			}
 			set
 			{
-				selectedIds = new List<Guid>(value);
+				// A control that has no lists yet passes null.
+				selectedIds = value == null ? new List<Guid>() : new List<Guid>(value);
 				// Setting a new value rebuilds the dialog so the selected grid shows the new ids.
 				ChildControlsCreated = false; // force re-creation of child controls
 			}
