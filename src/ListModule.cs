@@ -242,7 +242,7 @@ namespace Telerik.Lists
                         dashboardItem.ProviderColumnIndex = 1;
                         dashboardItem.ShowProviderName = HasMultipleProvider;
                         // Defaults to 5 rows when the user has saved no value.
-                        int rowPerPage = PersonalizationManager.DefaultInstance.GetModuleValue<int>("showLastModifiedLists", this.Name, 5);
+                        int rowPerPage = PersonalizationManager.DefaultInstance.GetModuleValue<int>(dashboardItem.RowPerPageSettingKey, this.Name, 5);
                         dashboardItem.DataSource = GetRecentLists(rowPerPage);
                         // Reloads the data when the user saves a new rows-per-page value.
                         dashboardItem.Saved += delegate(object sender, PersonalizedDashboardItemSettingSaveEventArgs e)

@@ -136,6 +136,50 @@ namespace Telerik.Personalization
 
         public event EventHandler<PersonalizedDashboardItemSettingSaveEventArgs> Saved;
 
+        private DropDownList rowsPerPage;
+
+        /// <summary>The template's data control ("items") shows DataSource.</summary>
+        protected override void CreateChildControls()
+        {
+            this.Controls.Clear();
+            this.Controls.Add(new LiteralControl("<h3>" + HttpUtility.HtmlEncode(this.Title) + "</h3>"));
+            LinkButton close = new LinkButton { ID = "close", Text = "Close" };
+            close.Click += delegate
+            {
+                PersonalizationManager.DefaultInstance.SaveGlobalValue(this.CloseSettingKey, false);
+                this.Visible = false;
+            };
+            this.Controls.Add(close);
+            PlaceHolder container = new PlaceHolder();
+            Page.LoadTemplate(this.TemplatePath).InstantiateIn(container);
+            this.Controls.Add(container);
+            this.rowsPerPage = new DropDownList { ID = "rowsPerPage" };
+            foreach (string rows in new[] { "5", "10", "20" })
+                this.rowsPerPage.Items.Add(rows);
+            this.rowsPerPage.SelectedValue = PersonalizationManager.DefaultInstance.GetModuleValue<int>(this.RowPerPageSettingKey, this.ModuleName, 5).ToString();
+            this.Controls.Add(this.rowsPerPage);
+            Button save = new Button { ID = "saveRows", Text = "Save" };
+            save.Click += delegate
+            {
+                int rows = int.Parse(this.rowsPerPage.SelectedValue);
+                PersonalizationManager.DefaultInstance.SaveModuleValue(this.RowPerPageSettingKey, this.ModuleName, rows);
+                OnSaved(new PersonalizedDashboardItemSettingSaveEventArgs(rows));
+            };
+            this.Controls.Add(save);
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            EnsureChildControls();
+            Control items = FindControl("items");
+            GridView grid = items as GridView;
+            if (grid != null && grid.Columns.Count > this.ProviderColumnIndex)
+                grid.Columns[this.ProviderColumnIndex].Visible = this.ShowProviderName;
+            items.GetType().GetProperty("DataSource").SetValue(items, this.DataSource, null);
+            items.DataBind();
+        }
+
         protected virtual void OnSaved(PersonalizedDashboardItemSettingSaveEventArgs e)
         {
             if (this.Saved != null)
