@@ -343,13 +343,16 @@ namespace Telerik.Lists.WebControls
 				listItem = new HtmlGenericControl("li");
 				listElement.Controls.Add(listItem);
 
-				// Save button
-				Button saveButton = new Button();
-				saveButton.ID = "saveButton";
-				saveButton.Text = Messages.SaveChanges;
-				listItem.Controls.Add(saveButton);
+				// Save button; its text is the "saveButtonLiteral" inside it.
+				LinkButton save = new LinkButton();
+				save.ID = "saveButton";
+				Literal saveButtonLiteral = new Literal();
+				saveButtonLiteral.ID = "saveButtonLiteral";
+				saveButtonLiteral.Text = Messages.SaveChanges;
+				save.Controls.Add(saveButtonLiteral);
+				listItem.Controls.Add(save);
 
-				saveButton = new Button();
+				Button saveButton = new Button();
 				saveButton.ID = "cancelButton";
 				// Cancel skips validation so the user can leave with empty required fields.
 				saveButton.CausesValidation = false;

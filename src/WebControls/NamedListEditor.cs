@@ -79,6 +79,12 @@ namespace Telerik.Lists.WebControls
                 save.Text = Messages.SaveChanges;
                 li.Controls.Add(save);
 
+                Button create = new Button();
+                create.ID = "createButton";
+                create.ValidationGroup = "listName";
+                create.Text = Messages.CreateThisList;
+                li.Controls.Add(create);
+
                 Literal orLit = new Literal();
                 orLit.Text = Messages.Or;
                 li.Controls.Add(orLit);

@@ -6,7 +6,7 @@
   <h3><asp:Literal ID="title" runat="server" /></h3>
   <p><asp:Label runat="server" AssociatedControlID="headline" Text="Headline" /> <asp:TextBox ID="headline" runat="server" /></p>
   <p><asp:Label runat="server" AssociatedControlID="content" Text="Content" /><br /><telerik:RadEditor ID="content" runat="server" Rows="8" Columns="60" /></p>
-  <p><asp:Button ID="saveButton" runat="server" Text="Save" /> <asp:Literal ID="saveButtonLiteral" runat="server" /> <asp:HyperLink ID="cancelButton" runat="server" Text="Cancel" /></p>
+  <p><asp:LinkButton ID="saveButton" runat="server" CssClass="button"><asp:Literal ID="saveButtonLiteral" runat="server" /></asp:LinkButton> <asp:HyperLink ID="cancelButton" runat="server" Text="Cancel" /></p>
   <asp:Repeater ID="listItems" runat="server">
   <HeaderTemplate><p><asp:HyperLink ID="addNewListItemButton" runat="server" Text="Add new list item" /></p><ol class="listItems"></HeaderTemplate>
   <ItemTemplate>
