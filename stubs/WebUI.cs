@@ -258,6 +258,12 @@ namespace Telerik.Cms.Web.UI
 
         internal ViewModeControlBase HostView { get; set; }
 
+        /// <summary>The view this one belongs to: its host view, else (for a command panel) its Host.</summary>
+        internal virtual ViewModeControlBase Owner
+        {
+            get { return this.HostView; }
+        }
+
         protected virtual string LayoutTemplateName
         {
             get { return null; }
@@ -360,7 +366,7 @@ namespace Telerik.Cms.Web.UI
 
         internal ViewModeControlBase Root
         {
-            get { return this.HostView == null ? this : this.HostView.Root; }
+            get { return this.Owner == null ? this : this.Owner.Root; }
         }
 
         /// <summary>The URL that shows TView beside this view, under the same host.</summary>
@@ -371,7 +377,7 @@ namespace Telerik.Cms.Web.UI
 
         public string CreateHostViewCommand<TView>(string param)
         {
-            List<Type> path = this.HostView == null ? new List<Type>() : this.HostView.Path;
+            List<Type> path = this.Owner == null ? new List<Type>() : this.Owner.Path;
             path.Add(typeof(TView));
             return CreateRootViewCommand(param, path.ToArray());
         }
@@ -416,6 +422,11 @@ namespace Telerik.Cms.Web.UI
         {
             get { return this.host ?? this.HostView as THost; }
             set { this.host = value; }
+        }
+
+        internal override ViewModeControlBase Owner
+        {
+            get { return this.HostView ?? this.Host as ViewModeControlBase; }
         }
     }
 
