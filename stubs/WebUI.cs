@@ -258,6 +258,12 @@ namespace Telerik.Cms.Web.UI
 
         internal ViewModeControlBase HostView { get; set; }
 
+        /// <summary>The view this one belongs to: the one that shows it, else its Host.</summary>
+        internal virtual ViewModeControlBase HostControl
+        {
+            get { return this.HostView; }
+        }
+
         protected virtual string LayoutTemplateName
         {
             get { return null; }
@@ -352,7 +358,7 @@ namespace Telerik.Cms.Web.UI
         {
             get
             {
-                List<Type> path = this.HostView == null ? new List<Type>() : this.HostView.Path;
+                List<Type> path = this.HostControl == null ? new List<Type>() : this.HostControl.Path;
                 path.Add(GetType());
                 return path;
             }
@@ -360,7 +366,7 @@ namespace Telerik.Cms.Web.UI
 
         internal ViewModeControlBase Root
         {
-            get { return this.HostView == null ? this : this.HostView.Root; }
+            get { return this.HostControl == null ? this : this.HostControl.Root; }
         }
 
         /// <summary>The URL that shows TView beside this view, under the same host.</summary>
@@ -371,7 +377,7 @@ namespace Telerik.Cms.Web.UI
 
         public string CreateHostViewCommand<TView>(string param)
         {
-            List<Type> path = this.HostView == null ? new List<Type>() : this.HostView.Path;
+            List<Type> path = this.HostControl == null ? new List<Type>() : this.HostControl.Path;
             path.Add(typeof(TView));
             return CreateRootViewCommand(param, path.ToArray());
         }
@@ -416,6 +422,11 @@ namespace Telerik.Cms.Web.UI
         {
             get { return this.host ?? this.HostView as THost; }
             set { this.host = value; }
+        }
+
+        internal override ViewModeControlBase HostControl
+        {
+            get { return this.Host as ViewModeControlBase; }
         }
     }
 
@@ -540,8 +551,20 @@ namespace Telerik.Cms.Web.UI.Backend
             set { this.providerSelectorPanelTitle = value; }
         }
 
+        /// <summary>
+        /// The provider shown; setting another one shows the panel again for it.
+        /// </summary>
         public string ProviderName
         {
+            set
+            {
+                NameValueCollection query = HttpUtility.ParseQueryString(Context.Request.Url.Query);
+                foreach (string key in new[] { RouteKey, ParamKey, "Id" })
+                    query.Remove(key);
+                query["provider"] = value;
+                Context.Response.Redirect(Context.Request.Path + "?" + query, false);
+                Context.ApplicationInstance.CompleteRequest();
+            }
             get
             {
                 if (this.providerName == null)

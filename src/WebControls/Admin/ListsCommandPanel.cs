@@ -214,6 +214,7 @@ namespace Telerik.Lists.WebControls.Admin
         private void Providers_SelectedIndexChanged(object sender, EventArgs e)
         {
             providerName = ((ListControl)sender).SelectedValue;
+            Host.ProviderName = providerName;
             // Rebuilds the child controls so that they reflect the newly chosen provider.
             this.RecreateChildControls();
         }
