@@ -258,8 +258,8 @@ namespace Telerik.Cms.Web.UI
 
         internal ViewModeControlBase HostView { get; set; }
 
-        /// <summary>The view this one belongs to: its host view, else (for a command panel) its Host.</summary>
-        internal virtual ViewModeControlBase Owner
+        /// <summary>The view this one belongs to: the one that shows it, else its Host.</summary>
+        internal virtual ViewModeControlBase HostControl
         {
             get { return this.HostView; }
         }
@@ -358,7 +358,7 @@ namespace Telerik.Cms.Web.UI
         {
             get
             {
-                List<Type> path = this.HostView == null ? new List<Type>() : this.HostView.Path;
+                List<Type> path = this.HostControl == null ? new List<Type>() : this.HostControl.Path;
                 path.Add(GetType());
                 return path;
             }
@@ -366,7 +366,7 @@ namespace Telerik.Cms.Web.UI
 
         internal ViewModeControlBase Root
         {
-            get { return this.Owner == null ? this : this.Owner.Root; }
+            get { return this.HostControl == null ? this : this.HostControl.Root; }
         }
 
         /// <summary>The URL that shows TView beside this view, under the same host.</summary>
@@ -377,7 +377,7 @@ namespace Telerik.Cms.Web.UI
 
         public string CreateHostViewCommand<TView>(string param)
         {
-            List<Type> path = this.Owner == null ? new List<Type>() : this.Owner.Path;
+            List<Type> path = this.HostControl == null ? new List<Type>() : this.HostControl.Path;
             path.Add(typeof(TView));
             return CreateRootViewCommand(param, path.ToArray());
         }
@@ -424,9 +424,9 @@ namespace Telerik.Cms.Web.UI
             set { this.host = value; }
         }
 
-        internal override ViewModeControlBase Owner
+        internal override ViewModeControlBase HostControl
         {
-            get { return this.HostView ?? this.Host as ViewModeControlBase; }
+            get { return this.Host as ViewModeControlBase; }
         }
     }
 
@@ -551,8 +551,20 @@ namespace Telerik.Cms.Web.UI.Backend
             set { this.providerSelectorPanelTitle = value; }
         }
 
+        /// <summary>
+        /// The provider shown; setting another one shows the panel again for it.
+        /// </summary>
         public string ProviderName
         {
+            set
+            {
+                NameValueCollection query = HttpUtility.ParseQueryString(Context.Request.Url.Query);
+                foreach (string key in new[] { RouteKey, ParamKey, "Id" })
+                    query.Remove(key);
+                query["provider"] = value;
+                Context.Response.Redirect(Context.Request.Path + "?" + query, false);
+                Context.ApplicationInstance.CompleteRequest();
+            }
             get
             {
                 if (this.providerName == null)
