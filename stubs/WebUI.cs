@@ -599,13 +599,13 @@ namespace Telerik.Cms.Web.UI.Backend
             return null;
         }
 
-        /// <summary>The command panels that the CMS shows beside this panel.</summary>
+        /// <summary>The command panels that the CMS shows beside this panel; none for a refused user.</summary>
         public ICommandPanel[] CommandPanels
         {
             get
             {
                 if (this.commandPanels == null)
-                    this.commandPanels = CreateCommandPanels();
+                    this.commandPanels = this.CanShowViews ? CreateCommandPanels() : new ICommandPanel[0];
                 return this.commandPanels;
             }
         }
