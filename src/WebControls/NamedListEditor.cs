@@ -145,8 +145,8 @@ namespace Telerik.Lists.WebControls
             }
 
             /// <summary>
-            /// The default template has no control with this ID. Because the getter uses
-            /// FindRequiredControl, a template must supply a "createButton" as well.
+            /// Because the getter uses FindRequiredControl, a template must supply a
+            /// "createButton" as well.
             /// </summary>
             public IButtonControl CreateButton
             {
@@ -420,6 +420,10 @@ namespace Telerik.Lists.WebControls
         /// </summary>
         private void Button_Command(object sender, CommandEventArgs e)
         {
+            // A post without client script raises Command even with an empty title: the title's
+            // validator is honoured here too.
+            if (e.CommandName != "Cancel" && !Page.IsValid)
+                return;
             switch (e.CommandName)
             {
                 case "Cancel":
