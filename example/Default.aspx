@@ -8,6 +8,8 @@
     <a href="Login.aspx?signout=1">Sign out</a><% } else { %><a href="Login.aspx">Sign in</a><% } %></p>
   <ul>
     <li><a href="Sitefinity/Admin/Modules.aspx?module=Lists">Lists module (admin)</a></li>
+    <li><a href="Sitefinity/Admin/Editors.aspx">List editors on a page</a></li>
+    <li><a href="Sitefinity/Admin/ExportImport.aspx">Export and import lists (admin)</a></li>
   </ul>
 </body>
 </html>
