@@ -49,7 +49,8 @@ namespace Telerik.Lists.Tests
 
         /// <summary>
         /// Posts the last page's form with its current fields, changed or added by the name/value
-        /// pairs given (e.g. "user", "admin", "signIn", "Sign in" to click the button signIn).
+        /// pairs given (e.g. "user", "admin", "signIn", "Sign in" to click the button signIn); a form of
+        /// enctype multipart/form-data is posted so.
         /// </summary>
         public HttpStatusCode Post(params string[] nameValues)
         {
@@ -60,6 +61,15 @@ namespace Telerik.Lists.Tests
             for (int i = 0; i + 1 < nameValues.Length; i += 2)
                 fields[nameValues[i]] = nameValues[i + 1];
             string action = Attr(form.Groups[1].Value, "action");
+            if (Regex.IsMatch(form.Groups[1].Value, "multipart/form-data", RegexOptions.IgnoreCase))
+            {
+                // A value given for a file input is sent as the content of a file of that name.
+                string boundary = Guid.NewGuid().ToString("N");
+                HashSet<string> files = new HashSet<string>(Regex.Matches(form.Groups[2].Value, "<input\\b[^>]*\\btype=\"file\"[^>]*>", RegexOptions.IgnoreCase).Cast<Match>().Select(m => Attr(m.Value, "name")));
+                string parts = string.Concat(fields.Select(f => "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\""
+                    + (files.Contains(f.Key) ? "; filename=\"" + f.Key + "\"" : string.Empty) + "\r\n\r\n" + f.Value + "\r\n"));
+                return Send(string.IsNullOrEmpty(action) ? this.Url : new Uri(this.Url, action), parts + "--" + boundary + "--\r\n", "multipart/form-data; boundary=" + boundary);
+            }
             string body = string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value ?? string.Empty)));
             return Send(string.IsNullOrEmpty(action) ? this.Url : new Uri(this.Url, action), body);
         }
@@ -84,7 +94,7 @@ namespace Telerik.Lists.Tests
             return Uri.TryCreate(path, UriKind.Absolute, out absolute) ? absolute : new Uri(this.root, path.TrimStart('~', '/'));
         }
 
-        private HttpStatusCode Send(Uri url, string body)
+        private HttpStatusCode Send(Uri url, string body, string contentType = "application/x-www-form-urlencoded")
         {
             for (int redirects = 0; ; redirects++)
             {
@@ -95,7 +105,7 @@ namespace Telerik.Lists.Tests
                 if (body != null)
                 {
                     request.Method = "POST";
-                    request.ContentType = "application/x-www-form-urlencoded";
+                    request.ContentType = contentType;
                     byte[] data = Encoding.UTF8.GetBytes(body);
                     using (Stream stream = request.GetRequestStream())
                         stream.Write(data, 0, data.Length);
