@@ -10,6 +10,7 @@
     <li><a href="Sitefinity/Admin/Modules.aspx?module=Lists">Lists module (admin)</a></li>
     <li><a href="Sitefinity/Admin/Editors.aspx">List editors on a page</a></li>
     <li><a href="Sitefinity/Admin/ExportImport.aspx">Export and import lists (admin)</a></li>
+    <li><a href="Lists.aspx">Lists on a public page</a></li>
   </ul>
 </body>
 </html>
