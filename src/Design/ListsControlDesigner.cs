@@ -196,10 +196,6 @@ namespace Telerik.Lists.Design
 
         protected override void CreateChildControls()
         {
-            // Clears the previous child tree before rebuilding, so handlers that call
-            // RecreateChildControls see freshly bound controls.
-            this.RecreateChildControls();
-
             this.Controls.Clear();
 
             this.cnt = new ListsControlDesigner.Container();
