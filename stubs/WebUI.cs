@@ -120,7 +120,7 @@ namespace Telerik.Framework.Web
         public static ITemplate GetTemplate(string path, string embeddedName, Type assemblyInfo, Type localizationAssemblyInfo, Type controlType, string cacheKey)
         {
             if (!string.IsNullOrEmpty(path))
-                return CurrentPage.LoadTemplate(path);
+                return new BuiltTemplate(CurrentPage.LoadTemplate(path));
             if (string.IsNullOrEmpty(embeddedName))
                 return null;
             string virtualPath = TemplateFolder + embeddedName;
@@ -139,7 +139,7 @@ namespace Telerik.Framework.Web
                     }
                 }
             }
-            return CurrentPage.LoadTemplate(virtualPath);
+            return new BuiltTemplate(CurrentPage.LoadTemplate(virtualPath));
         }
 
         /// <summary>Loads the template at path when that file exists, else a new TDefault.</summary>
@@ -153,6 +153,32 @@ namespace Telerik.Framework.Web
         private static TemplateControl CurrentPage
         {
             get { return (TemplateControl)HttpContext.Current.Handler; }
+        }
+
+        /// <summary>
+        /// Builds the template's controls as soon as it is instantiated, as the host does; Mono
+        /// builds them only once the container is in the page.
+        /// </summary>
+        private class BuiltTemplate : ITemplate
+        {
+            private readonly ITemplate template;
+
+            public BuiltTemplate(ITemplate template)
+            {
+                this.template = template;
+            }
+
+            public void InstantiateIn(Control container)
+            {
+                int count = container.Controls.Count;
+                this.template.InstantiateIn(container);
+                for (int i = count; i < container.Controls.Count; i++)
+                {
+                    UserControl control = container.Controls[i] as UserControl;
+                    if (control != null)
+                        control.InitializeAsUserControl(CurrentPage.Page);
+                }
+            }
         }
     }
 }
