@@ -11,6 +11,7 @@
     <li><a href="Sitefinity/Admin/Editors.aspx">List editors on a page</a></li>
     <li><a href="Sitefinity/Admin/ExportImport.aspx">Export and import lists (admin)</a></li>
     <li><a href="Lists.aspx">Lists on a public page</a></li>
+    <li><a href="Sitefinity/Admin/Design.aspx">Design the list display (page editor)</a></li>
   </ul>
 </body>
 </html>
