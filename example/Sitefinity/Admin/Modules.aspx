@@ -1,4 +1,4 @@
-<%@ Page Language="C#" %>
+<%@ Page Language="C#" ValidateRequest="false" %>
 <script runat="server">
     // The CMS's part: it creates the module's control panel and shows the panel's command panels beside it.
     Telerik.Web.IControlPanel panel;
