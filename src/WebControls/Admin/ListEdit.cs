@@ -255,9 +255,8 @@ namespace Telerik.Lists.WebControls.Admin
             itemsDataSource.ID = "ListItemsDataSource";
             itemsDataSource.TypeName = "Telerik.Lists.ListManager";
             itemsDataSource.SelectMethod = "GetListItems";
-            // The list id is fixed into the select parameter as a string; the repeater always
-            // shows items of the list known at initialization.
-            itemsDataSource.SelectParameters.Add("parentId", listId.ToString());
+            // The repeater always shows items of the list known at initialization.
+            itemsDataSource.Selecting += delegate(object s, ObjectDataSourceSelectingEventArgs e) { e.InputParameters["parentId"] = listId; };
             // Without this handler ObjectDataSource would construct a new ListManager itself;
             // supplying Host.Manager keeps the host's provider and context.
             itemsDataSource.ObjectCreating += new ObjectDataSourceObjectEventHandler(dataSource_ObjectCreating);

@@ -240,7 +240,7 @@ namespace Telerik.Lists.WebControls.Admin
             dataSource.ID = "ListItemsDataSource";
             dataSource.TypeName = "Telerik.Lists.ListManager";
             dataSource.SelectMethod = "GetListItems";
-            dataSource.SelectParameters.Add("parentId", listId.ToString());
+            dataSource.Selecting += delegate(object s, ObjectDataSourceSelectingEventArgs e) { e.InputParameters["parentId"] = listId; };
             dataSource.ObjectCreating += new ObjectDataSourceObjectEventHandler(dataSource_ObjectCreating);
             // Added before the repeater is bound. DataSourceID is resolved by ID, so the source
             // must be in the control tree when binding happens.

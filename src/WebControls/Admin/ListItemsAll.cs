@@ -224,8 +224,7 @@ namespace Telerik.Lists.WebControls.Admin
                 listItemsDataSource.ID = "ListItemsDataSource";
                 listItemsDataSource.TypeName = "Telerik.Lists.ListManager";
                 listItemsDataSource.SelectMethod = "GetListItems";
-                // The parent id is passed as a string parameter to GetListItems.
-                listItemsDataSource.SelectParameters.Add("parentId", listId.ToString());
+                listItemsDataSource.Selecting += delegate(object s, ObjectDataSourceSelectingEventArgs e) { e.InputParameters["parentId"] = listId; };
                 listItemsDataSource.ObjectCreating += dataSource_ObjectCreating;
                 Controls.Add(listItemsDataSource);
 

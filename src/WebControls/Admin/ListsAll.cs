@@ -129,7 +129,7 @@ namespace Telerik.Lists.WebControls.Admin
             dataSource.SelectCountMethod = "SelectCount";
             dataSource.EnablePaging = true;
             dataSource.DeleteMethod = "DeleteList";
-            dataSource.DeleteParameters.Add("id", Guid.Empty.ToString());
+            dataSource.DeleteParameters.Add("id", TypeCode.Empty, Guid.Empty.ToString());
             dataSource.ObjectCreating += new ObjectDataSourceObjectEventHandler(dataSource_ObjectCreating);
             dataSource.Deleted += new ObjectDataSourceStatusEventHandler(dataSource_Deleted);
             Container.Controls.Add(dataSource);
