@@ -169,7 +169,7 @@ namespace Telerik.Cms.Web.UI
 
         /// <summary>
         /// Finds the control with the ID (ignoring case) below this container, not inside
-        /// repeater items; throws when it is required and missing.
+        /// repeaters or other data-bound controls; throws when it is required and missing.
         /// </summary>
         public T GetControl<T>(string id, bool required)
         {
@@ -187,7 +187,8 @@ namespace Telerik.Cms.Web.UI
             {
                 if (string.Equals(child.ID, id, StringComparison.OrdinalIgnoreCase))
                     return child;
-                if (child is RepeaterItem || child is IDataItemContainer)
+                // Nor into data-bound controls: reading their Controls builds them before their view state is loaded.
+                if (child is Repeater || child is BaseDataBoundControl || child is IDataItemContainer)
                     continue;
                 Control found = Find(child, id);
                 if (found != null)
@@ -324,6 +325,13 @@ namespace Telerik.Cms.Web.UI
         protected virtual bool CanShowViews
         {
             get { return true; }
+        }
+
+        /// <summary>Builds the view by the Load phase, so that its data-bound controls bind as usual.</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            EnsureChildControls();
+            base.OnLoad(e);
         }
 
         protected override void CreateChildControls()
@@ -552,7 +560,7 @@ namespace Telerik.Cms.Web.UI.Backend
         }
 
         /// <summary>
-        /// The provider shown; setting another one shows the panel again for it.
+        /// The provider shown; setting another one that the user may see shows the panel again for it.
         /// </summary>
         public string ProviderName
         {
@@ -561,7 +569,7 @@ namespace Telerik.Cms.Web.UI.Backend
                 NameValueCollection query = HttpUtility.ParseQueryString(Context.Request.Url.Query);
                 foreach (string key in new[] { RouteKey, ParamKey, "Id" })
                     query.Remove(key);
-                query["provider"] = value;
+                query["provider"] = GetProviderNames().Contains(value) ? value : this.ProviderName;
                 Context.Response.Redirect(Context.Request.Path + "?" + query, false);
                 Context.ApplicationInstance.CompleteRequest();
             }
