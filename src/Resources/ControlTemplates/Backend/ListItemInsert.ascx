@@ -5,10 +5,10 @@
   <telerik:MessageControl ID="messageControl" runat="server" />
   <h3><asp:Literal ID="title" runat="server" /></h3>
   <p><asp:Label runat="server" AssociatedControlID="headline" Text="Headline" /> <asp:TextBox ID="headline" runat="server" /></p>
-  <p><asp:Label runat="server" AssociatedControlID="content" Text="Content" /><br /><telerik:RadEditor ID="content" runat="server" Rows="8" Columns="60" /></p>
+  <p><asp:Label runat="server" AssociatedControlID="content" Text="Content" /><br /><telerik:RadEditor ID="content" runat="server" Rows="8" Cols="60" /></p>
   <p><asp:LinkButton ID="saveButton" runat="server" CssClass="button"><asp:Literal ID="saveButtonLiteral" runat="server" /></asp:LinkButton> <asp:HyperLink ID="cancelButton" runat="server" Text="Cancel" /></p>
   <asp:Repeater ID="listItems" runat="server">
-  <HeaderTemplate><p><asp:HyperLink ID="addNewListItemButton" runat="server" Text="Add new list item" /></p><ol class="listItems"></HeaderTemplate>
+  <HeaderTemplate><ol class="listItems"></HeaderTemplate>
   <ItemTemplate>
     <li>
       <strong><%# Eval("Headline") %></strong>
@@ -21,7 +21,7 @@
       <div class=content><asp:Literal ID=Content runat=server /></div>
     </li>
   </ItemTemplate>
-  <FooterTemplate></ol><p><asp:HyperLink ID="addNewListItemButton2" runat="server" Text="Add new list item" /></p></FooterTemplate>
+  <FooterTemplate></ol></FooterTemplate>
 </asp:Repeater>
   <asp:HyperLink ID="backButton2" runat="server" Text="Back to all lists" />
 </div>
