@@ -41,7 +41,7 @@ namespace Telerik.Lists.Tests
             }
         }
 
-        /// <summary>Gets a page; a relative path is taken from the site root ("~/" allowed).</summary>
+        /// <summary>Gets a page; a relative path is taken from the site root ("~/" and "/" allowed).</summary>
         public HttpStatusCode Get(string path)
         {
             return Send(Resolve(path), null);
@@ -81,7 +81,8 @@ namespace Telerik.Lists.Tests
         private Uri Resolve(string path)
         {
             Uri absolute;
-            return Uri.TryCreate(path, UriKind.Absolute, out absolute) ? absolute : new Uri(this.root, path.TrimStart('~', '/'));
+            // On Unix "/x" parses as an absolute file URI: only http addresses are taken as absolute.
+            return Uri.TryCreate(path, UriKind.Absolute, out absolute) && absolute.Scheme.StartsWith("http") ? absolute : new Uri(this.root, path.TrimStart('~', '/'));
         }
 
         private HttpStatusCode Send(Uri url, string body)
