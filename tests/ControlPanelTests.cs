@@ -26,11 +26,16 @@ namespace Telerik.Lists.Tests
             SiteClient admin = SignIn("admin");
             string inLists = CreateList(admin, "Lists", "In Lists " + Unique());
 
-            // No other test writes to Lists2, so it starts empty.
             Show(admin, ModulePage);
             admin.PostBack(Providers, "", Providers, "Lists2");
             Check(admin);
             Assert.Contains("provider=Lists2", admin.Url.Query);
+            // Other tests write to Lists2 too: its lists are deleted to show the empty state.
+            while (ListNames(admin).Length > 0)
+            {
+                admin.PostBack(Field(admin, "allLists"), "Delete$0");
+                Check(admin);
+            }
             Assert.Contains("You don't have any lists.", admin.Html);
             Assert.DoesNotContain(inLists, admin.Html);
             Show(admin, Link(admin, "createNewEmpty"));
