@@ -137,6 +137,7 @@ namespace Telerik.Personalization
         public event EventHandler<PersonalizedDashboardItemSettingSaveEventArgs> Saved;
 
         private DropDownList rowsPerPage;
+        private Control template;
 
         /// <summary>The template's data control ("items") shows DataSource.</summary>
         protected override void CreateChildControls()
@@ -150,9 +151,8 @@ namespace Telerik.Personalization
                 this.Visible = false;
             };
             this.Controls.Add(close);
-            PlaceHolder container = new PlaceHolder();
-            Page.LoadTemplate(this.TemplatePath).InstantiateIn(container);
-            this.Controls.Add(container);
+            this.template = Page.LoadControl(this.TemplatePath);
+            this.Controls.Add(this.template);
             this.rowsPerPage = new DropDownList { ID = "rowsPerPage" };
             foreach (string rows in new[] { "5", "10", "20" })
                 this.rowsPerPage.Items.Add(rows);
@@ -172,7 +172,7 @@ namespace Telerik.Personalization
         {
             base.OnPreRender(e);
             EnsureChildControls();
-            Control items = FindControl("items");
+            Control items = this.template.FindControl("items");
             GridView grid = items as GridView;
             if (grid != null && grid.Columns.Count > this.ProviderColumnIndex)
                 grid.Columns[this.ProviderColumnIndex].Visible = this.ShowProviderName;
