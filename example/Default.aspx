@@ -8,6 +8,7 @@
     <a href="Login.aspx?signout=1">Sign out</a><% } else { %><a href="Login.aspx">Sign in</a><% } %></p>
   <ul>
     <li><a href="Sitefinity/Admin/Modules.aspx?module=Lists">Lists module (admin)</a></li>
+    <li><a href="Sitefinity/Admin/Dashboard.aspx">Dashboard</a></li>
   </ul>
 </body>
 </html>
