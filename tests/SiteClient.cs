@@ -49,7 +49,8 @@ namespace Telerik.Lists.Tests
 
         /// <summary>
         /// Posts the last page's form with its current fields, changed or added by the name/value
-        /// pairs given (e.g. "user", "admin", "signIn", "Sign in" to click the button signIn).
+        /// pairs given (e.g. "user", "admin", "signIn", "Sign in" to click the button signIn); a null
+        /// value leaves the field out (an unticked box).
         /// </summary>
         public HttpStatusCode Post(params string[] nameValues)
         {
@@ -58,7 +59,10 @@ namespace Telerik.Lists.Tests
                 throw new InvalidOperationException("The page " + this.Url + " has no form.");
             Dictionary<string, string> fields = Fields(form.Groups[2].Value);
             for (int i = 0; i + 1 < nameValues.Length; i += 2)
-                fields[nameValues[i]] = nameValues[i + 1];
+                if (nameValues[i + 1] == null)
+                    fields.Remove(nameValues[i]);
+                else
+                    fields[nameValues[i]] = nameValues[i + 1];
             string action = Attr(form.Groups[1].Value, "action");
             string body = string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value ?? string.Empty)));
             return Send(string.IsNullOrEmpty(action) ? this.Url : new Uri(this.Url, action), body);

@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Telerik.Lists.Tests
+{
+    [Collection("Site")]
+    public class DashboardTests
+    {
+        private const string Dashboard = "Sitefinity/Admin/Dashboard.aspx";
+        private const string Module = "Sitefinity/Admin/Modules.aspx?module=Lists&provider=";
+        private readonly SiteFixture site;
+
+        public DashboardTests(SiteFixture site)
+        {
+            this.site = site;
+        }
+
+        [Fact]
+        public void RecentListsComeNewestFirstFromEveryProviderWithTheProvider()
+        {
+            SiteClient admin = SignIn("admin");
+            string older = CreateList(admin, "Lists"), newer = CreateList(admin, "Lists2");
+
+            admin.Get(Dashboard);
+            Assert.Matches("(?s)" + newer + "</a></td><td>Lists2</td>.*" + older + "</a></td><td>Lists</td>", admin.Html);
+        }
+
+        [Fact]
+        public void RowsPerPageAreKeptAfterAReload()
+        {
+            SiteClient admin = SignIn("admin");
+            string[] names = Enumerable.Range(0, 6).Select(i => CreateList(admin, "Lists")).ToArray();
+            admin.Get(Dashboard);
+            admin.Post(Field(admin, "$rowsPerPage"), "10", Field(admin, "$saveRows"), "Save");
+
+            admin.Get(Dashboard);
+            string box = Regex.Match(admin.Html, "_items\"(.*?)</table>", RegexOptions.Singleline).Groups[1].Value;
+            Assert.All(names, name => Assert.Contains(name, box));
+        }
+
+        [Fact]
+        public void RecentItemsHoldOnlyTheUsersOwnListsAndOpenThem()
+        {
+            SiteClient admin = SignIn("admin"), editor = SignIn("editor");
+            SetEditorRights(admin, "Lists", "allowView", "allowCreate");
+            string own = CreateList(editor, "Lists"), other = CreateList(admin, "Lists");
+
+            editor.Get(Dashboard);
+            string recent = Regex.Match(editor.Html, "id=\"recentItems\">(.*?)</ul>", RegexOptions.Singleline).Groups[1].Value;
+            Assert.Contains(own, recent);
+            Assert.DoesNotContain(other, recent);
+
+            editor.Get(new Uri(editor.Url, Regex.Match(recent, "href=\"([^\"]*)\">" + own).Groups[1].Value.Replace("&amp;", "&")).ToString());
+            Assert.Contains("ListItemsAll", editor.Url.Query);
+            Assert.Contains(own, editor.Html);
+        }
+
+        [Fact]
+        public void ADefaultProviderChosenInTheSettingPanelIsTheModulesProvider()
+        {
+            SiteClient admin = SignIn("admin");
+            string first = CreateList(admin, "Lists"), second = CreateList(admin, "Lists2");
+            try
+            {
+                ChooseProvider(admin, "Lists2");
+                Assert.Contains("The list settings have been saved", admin.Html);
+
+                admin.Get("Sitefinity/Admin/Export.aspx");
+                Assert.Contains(second, admin.Html);
+                Assert.DoesNotContain(first, admin.Html);
+            }
+            finally
+            {
+                ChooseProvider(admin, "Lists");
+            }
+        }
+
+        [Fact]
+        public void AUserWithoutViewRightsGetsNoneOfIt()
+        {
+            SiteClient admin = SignIn("admin"), editor = SignIn("editor");
+            SetEditorRights(admin, "Lists", "allowView", "allowCreate");
+            string own = CreateList(editor, "Lists");
+            SetEditorRights(admin, "Lists");
+            SetEditorRights(admin, "Lists2");
+
+            editor.Get(Dashboard);
+            Assert.Null(editor.Error);
+            Assert.DoesNotContain(own, editor.Html);
+            Assert.DoesNotContain("rowsPerPage", editor.Html);
+            Assert.DoesNotContain("ProviderDropDownList", editor.Html);
+        }
+
+        private SiteClient SignIn(string user)
+        {
+            SiteClient browser = this.site.NewClient();
+            Assert.True(browser.SignIn(user, user));
+            return browser;
+        }
+
+        private static string Field(SiteClient browser, string suffix)
+        {
+            return Regex.Match(browser.Html, "name=\"([^\"]*\\" + suffix + ")\"").Groups[1].Value;
+        }
+
+        private static string CreateList(SiteClient browser, string provider)
+        {
+            string name = "Recent" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            browser.Get(Module + provider + "&route=ListsControlPanel.AllListsView.ListInsert%601");
+            browser.Post(Field(browser, "$listName"), name, Field(browser, "$createButton"), "Create");
+            Assert.True(browser.Error == null, browser.Error);
+            return name;
+        }
+
+        private static void ChooseProvider(SiteClient browser, string provider)
+        {
+            browser.Get(Dashboard);
+            browser.Post(Field(browser, "$ProviderDropDownList"), provider, Field(browser, "$SaveListButton"), "Save");
+        }
+
+        /// <summary>Sets the Editors' rights on the provider to exactly the given boxes (e.g. "allowView").</summary>
+        private static void SetEditorRights(SiteClient admin, string provider, params string[] boxes)
+        {
+            admin.Get(Module + provider + "&route=ListsControlPanel.PermissionsView%601");
+            string roles = Field(admin, "$roles");
+            admin.PostBack(roles, null, roles, "Editors");
+            List<string> fields = new List<string> { Field(admin, "$save"), "Save" };
+            foreach (Match box in Regex.Matches(admin.Html, "name=\"([^\"]*\\$((allow|deny)\\w+))\""))
+                fields.AddRange(new[] { box.Groups[1].Value, boxes.Contains(box.Groups[2].Value) ? "on" : null });
+            admin.Post(fields.ToArray());
+        }
+    }
+}
