@@ -12,6 +12,7 @@
     <li><a href="Sitefinity/Admin/ExportImport.aspx">Export and import lists (admin)</a></li>
     <li><a href="Lists.aspx">Lists on a public page</a></li>
     <li><a href="Sitefinity/Admin/Design.aspx">Design the list display (page editor)</a></li>
+    <li><a href="Sitefinity/Admin/Dashboard.aspx">Dashboard</a></li>
   </ul>
 </body>
 </html>

@@ -49,8 +49,8 @@ namespace Telerik.Lists.Tests
 
         /// <summary>
         /// Posts the last page's form with its current fields, changed or added by the name/value
-        /// pairs given (e.g. "user", "admin", "signIn", "Sign in" to click the button signIn); a form of
-        /// enctype multipart/form-data is posted so.
+        /// pairs given (e.g. "user", "admin", "signIn", "Sign in" to click the button signIn); a null
+        /// value leaves the field out (an unticked box); a form of enctype multipart/form-data is posted so.
         /// </summary>
         public HttpStatusCode Post(params string[] nameValues)
         {
@@ -59,7 +59,10 @@ namespace Telerik.Lists.Tests
                 throw new InvalidOperationException("The page " + this.Url + " has no form.");
             Dictionary<string, string> fields = Fields(form.Groups[2].Value);
             for (int i = 0; i + 1 < nameValues.Length; i += 2)
-                fields[nameValues[i]] = nameValues[i + 1];
+                if (nameValues[i + 1] == null)
+                    fields.Remove(nameValues[i]);
+                else
+                    fields[nameValues[i]] = nameValues[i + 1];
             string action = Attr(form.Groups[1].Value, "action");
             if (Regex.IsMatch(form.Groups[1].Value, "multipart/form-data", RegexOptions.IgnoreCase))
             {
