@@ -123,14 +123,12 @@ namespace Telerik.Web.UI
     public class CssFileLink : Control
     {
         public Type AssemblyInfo { get; set; }
-        public string FileName { get; set; }
     }
 
     /// <summary>Links a script embedded in AssemblyInfo's assembly; this stand-in links none.</summary>
     public class JsFileLink : Control
     {
         public Type AssemblyInfo { get; set; }
-        public string FileName { get; set; }
     }
 }
 

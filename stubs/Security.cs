@@ -29,16 +29,9 @@ namespace Telerik.Security
         public static string DataFile;
 
         private static Dictionary<string, int[]> grants;
-        private readonly string providerName;
-
+        /// <summary>This stand-in keeps one store for every security provider.</summary>
         public SecurityManager(string providerName)
         {
-            this.providerName = providerName;
-        }
-
-        public string ProviderName
-        {
-            get { return this.providerName; }
         }
 
         public static string GetCurrentUserName()
@@ -107,12 +100,6 @@ namespace Telerik.Security
                         .Save(DataFile);
                 }
             }
-        }
-
-        /// <summary>Forgets the rights kept in memory, so that they are read again from DataFile.</summary>
-        public static void Reset()
-        {
-            grants = null;
         }
 
         private static Dictionary<string, int[]> Grants
@@ -216,11 +203,6 @@ namespace Telerik.Security.Permissions
         {
             this.secured = secured;
             this.requested = requestedRights;
-        }
-
-        public ISecured Secured
-        {
-            get { return this.secured; }
         }
 
         public virtual bool CheckDemand()

@@ -74,17 +74,8 @@ namespace Telerik.Web
 
         public EmbeddedTemplateAttribute(string resourceName, string description, string defaultExternalPath, bool isFrontEnd, string lastModified)
         {
-            this.ResourceName = resourceName;
             this.description = description;
-            this.DefaultExternalPath = defaultExternalPath;
-            this.IsFrontEnd = isFrontEnd;
-            this.LastModified = lastModified;
         }
-
-        public string ResourceName { get; private set; }
-        public string DefaultExternalPath { get; private set; }
-        public bool IsFrontEnd { get; private set; }
-        public string LastModified { get; private set; }
 
         public virtual string Description
         {
