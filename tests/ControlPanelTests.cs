@@ -23,7 +23,7 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void ChoosingAProviderShowsItsLists()
         {
-            SiteClient admin = SignIn("admin");
+            SiteClient admin = this.site.SignIn("admin");
             string inLists = CreateList(admin, "Lists", "In Lists " + Unique());
 
             Show(admin, ModulePage);
@@ -33,16 +33,16 @@ namespace Telerik.Lists.Tests
             // Other tests write to Lists2 too: its lists are deleted to show the empty state.
             while (ListNames(admin).Length > 0)
             {
-                admin.PostBack(Field(admin, "allLists"), "Delete$0");
+                admin.PostBack(admin.Field("allLists"), "Delete$0");
                 Check(admin);
             }
             Assert.Contains("You don't have any lists.", admin.Html);
             Assert.DoesNotContain(inLists, admin.Html);
-            Show(admin, Link(admin, "createNewEmpty"));
-            admin.Post(Field(admin, "listName"), "In Lists2", Field(admin, "createButton"), "Create this list");
+            Show(admin, admin.Link("createNewEmpty"));
+            admin.Post(admin.Field("listName"), "In Lists2", admin.Field("createButton"), "Create this list");
             Check(admin);
 
-            Show(admin, Link(admin, "allListsButton"));
+            Show(admin, admin.Link("allListsButton"));
             Assert.Equal(new[] { "In Lists2" }, ListNames(admin));
             admin.PostBack(Providers, "", Providers, "Lists");
             Check(admin);
@@ -54,13 +54,13 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void AllListsArePagedAndSortedByName()
         {
-            SiteClient admin = SignIn("admin");
+            SiteClient admin = this.site.SignIn("admin");
             string prefix = "zzz" + Unique();
             for (int i = 0; i <= 10; i++)
                 CreateList(admin, "Lists", prefix + i.ToString("00"));
 
             Show(admin, ModulePage);
-            string grid = Field(admin, "allLists");
+            string grid = admin.Field("allLists");
             admin.PostBack(grid, "Sort$Name");
             admin.PostBack(grid, "Sort$Name");
             Check(admin);
@@ -73,21 +73,21 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void AListIsCreatedOpenedRenamedAndDeleted()
         {
-            SiteClient admin = SignIn("admin");
+            SiteClient admin = this.site.SignIn("admin");
             string name = CreateList(admin, "Lists", "List " + Unique());
             Assert.Contains("<h2>" + name + "</h2>", admin.Html);
 
             NewestListsFirst(admin);
             Show(admin, HttpUtility.HtmlDecode(Regex.Match(admin.Html, "href=\"([^\"]*)\">" + name + "</a>").Groups[1].Value));
             Assert.Contains("ListItemsAll", admin.Url.Query);
-            Show(admin, Link(admin, "renameButton"));
-            admin.Post(Field(admin, "titleText"), name + " renamed", Field(admin, "saveButton"), "Save changes");
+            Show(admin, admin.Link("renameButton"));
+            admin.Post(admin.Field("titleText"), name + " renamed", admin.Field("saveButton"), "Save changes");
             Check(admin);
             Assert.Contains("<h2>" + name + " renamed</h2>", admin.Html);
 
             NewestListsFirst(admin);
             string row = Regex.Match(admin.Html, @"Delete\$(\d+)&#39;\)"">Delete</a></td><td><a [^>]*>" + name + " renamed</a>").Groups[1].Value;
-            admin.PostBack(Field(admin, "allLists"), "Delete$" + row);
+            admin.PostBack(admin.Field("allLists"), "Delete$" + row);
             Check(admin);
             Assert.DoesNotContain(name, admin.Html);
         }
@@ -95,14 +95,14 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void ItemsAreAddedEditedMovedAndDeleted()
         {
-            SiteClient admin = SignIn("admin");
+            SiteClient admin = this.site.SignIn("admin");
             CreateList(admin, "Lists", "Items " + Unique());
             foreach (string headline in new[] { "First", "Second", "Third" })
             {
-                admin.PostBack(Field(admin, "saveButton"), "", Field(admin, "headline"), headline, Field(admin, "content"), "<p>About " + headline + "</p>");
+                admin.PostBack(admin.Field("saveButton"), "", admin.Field("headline"), headline, admin.Field("content"), "<p>About " + headline + "</p>");
                 Check(admin);
             }
-            Show(admin, Link(admin, "cancelButton"));
+            Show(admin, admin.Link("cancelButton"));
             Assert.Equal(new[] { "First", "Second", "Third" }, Headlines(admin));
             Assert.Contains("<p>About Second</p>", admin.Html);
 
@@ -112,7 +112,7 @@ namespace Telerik.Lists.Tests
 
             Show(admin, HttpUtility.HtmlDecode(Item(admin, "Third", "_edit[^\"]*\" href=\"([^\"]*)\"")));
             Assert.Contains("&lt;p&gt;About Third&lt;/p&gt;</textarea>", admin.Html);
-            admin.PostBack(Field(admin, "saveButton"), "", Field(admin, "headline"), "Third edited", Field(admin, "content"), "<p>Changed</p>");
+            admin.PostBack(admin.Field("saveButton"), "", admin.Field("headline"), "Third edited", admin.Field("content"), "<p>Changed</p>");
             Check(admin);
             Assert.Equal(new[] { "Second", "Third edited", "First" }, Headlines(admin));
             Assert.Contains("<p>Changed</p>", admin.Html);
@@ -124,12 +124,12 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void AnEditorIsRefusedUnlessHisRoleMayViewOnThePermissionsScreen()
         {
-            SiteClient editor = SignIn("editor");
+            SiteClient editor = this.site.SignIn("editor");
             Show(editor, ModulePage);
             Assert.Contains("You have no permission to see this module.", editor.Html);
             Assert.DoesNotContain(Providers, editor.Html);
 
-            SiteClient admin = SignIn("admin");
+            SiteClient admin = this.site.SignIn("admin");
             SetEditorsRight(admin, "allowView");
             Assert.Contains("The permissions have been updated.", admin.Html);
             Show(editor, ModulePage);
@@ -148,13 +148,6 @@ namespace Telerik.Lists.Tests
             Assert.Contains("You have no permission to see this module.", editor.Html);
         }
 
-        private SiteClient SignIn(string user)
-        {
-            SiteClient browser = this.site.NewClient();
-            Assert.True(browser.SignIn(user, user));
-            return browser;
-        }
-
         private static void Check(SiteClient browser)
         {
             Assert.True(browser.Status == HttpStatusCode.OK && browser.Error == null, browser.Status + ": " + browser.Error);
@@ -169,27 +162,24 @@ namespace Telerik.Lists.Tests
         /// <summary>Creates a list from the provider's "Create a list" link; the browser is then on its add-item view.</summary>
         private static string CreateList(SiteClient browser, string provider, string name)
         {
-            Show(browser, ModulePage + "&provider=" + provider);
-            Show(browser, Link(browser, "newListButton"));
-            browser.Post(Field(browser, "listName"), name, Field(browser, "createButton"), "Create this list");
-            Check(browser);
+            browser.CreateList(provider, name);
             return name;
         }
 
         private static void NewestListsFirst(SiteClient browser)
         {
-            Show(browser, Link(browser, "allListsButton"));
-            browser.PostBack(Field(browser, "allLists"), "Sort$Created");
-            browser.PostBack(Field(browser, "allLists"), "Sort$Created");
+            Show(browser, browser.Link("allListsButton"));
+            browser.PostBack(browser.Field("allLists"), "Sort$Created");
+            browser.PostBack(browser.Field("allLists"), "Sort$Created");
             Check(browser);
         }
 
         private static void SetEditorsRight(SiteClient admin, string box)
         {
             Show(admin, ModulePage);
-            Show(admin, Link(admin, "permissionsButton"));
-            admin.PostBack(Field(admin, "roles"), "", Field(admin, "roles"), "Editors");
-            admin.Post(Field(admin, box), "on", Field(admin, "save"), "Save");
+            Show(admin, admin.Link("permissionsButton"));
+            admin.PostBack(admin.Field("roles"), "", admin.Field("roles"), "Editors");
+            admin.Post(admin.Field(box), "on", admin.Field("save"), "Save");
             Check(admin);
         }
 
@@ -203,17 +193,6 @@ namespace Telerik.Lists.Tests
         private static string Item(SiteClient browser, string headline, string pattern)
         {
             return Regex.Match(browser.Html, "<strong>" + headline + "</strong>(?:(?!</li>).)*?" + pattern, RegexOptions.Singleline).Groups[1].Value;
-        }
-
-        /// <summary>The form name (or postback target) of the control with the ID.</summary>
-        private static string Field(SiteClient browser, string id)
-        {
-            return Regex.Match(browser.Html, @"(?:name=""|__doPostBack\(&#39;)([\w$]+\$" + id + ")[\"&]").Groups[1].Value;
-        }
-
-        private static string Link(SiteClient browser, string id)
-        {
-            return HttpUtility.HtmlDecode(Regex.Match(browser.Html, "id=\"[\\w]*_" + id + "\"[^>]* href=\"([^\"]*)\"").Groups[1].Value);
         }
 
         private static string[] ListNames(SiteClient browser)

@@ -21,7 +21,7 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void RecentListsComeNewestFirstFromEveryProviderWithTheProvider()
         {
-            SiteClient admin = SignIn("admin");
+            SiteClient admin = this.site.SignIn("admin");
             string older = CreateList(admin, "Lists"), newer = CreateList(admin, "Lists2");
 
             admin.Get(Dashboard);
@@ -31,10 +31,10 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void RowsPerPageAreKeptAfterAReload()
         {
-            SiteClient admin = SignIn("admin");
+            SiteClient admin = this.site.SignIn("admin");
             string[] names = Enumerable.Range(0, 6).Select(i => CreateList(admin, "Lists")).ToArray();
             admin.Get(Dashboard);
-            admin.Post(Field(admin, "$rowsPerPage"), "10", Field(admin, "$saveRows"), "Save");
+            admin.Post(admin.Field("rowsPerPage"), "10", admin.Field("saveRows"), "Save");
 
             admin.Get(Dashboard);
             string box = Regex.Match(admin.Html, "_items\"(.*?)</table>", RegexOptions.Singleline).Groups[1].Value;
@@ -44,7 +44,7 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void RecentItemsHoldOnlyTheUsersOwnListsAndOpenThem()
         {
-            SiteClient admin = SignIn("admin"), editor = SignIn("editor");
+            SiteClient admin = this.site.SignIn("admin"), editor = this.site.SignIn("editor");
             SetEditorRights(admin, "Lists", "allowView", "allowCreate");
             string own = CreateList(editor, "Lists"), other = CreateList(admin, "Lists");
 
@@ -61,7 +61,7 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void ADefaultProviderChosenInTheSettingPanelIsTheModulesProvider()
         {
-            SiteClient admin = SignIn("admin");
+            SiteClient admin = this.site.SignIn("admin");
             try
             {
                 ChooseProvider(admin, "Lists2");
@@ -80,7 +80,7 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void AUserWithoutViewRightsGetsNoneOfIt()
         {
-            SiteClient admin = SignIn("admin"), editor = SignIn("editor");
+            SiteClient admin = this.site.SignIn("admin"), editor = this.site.SignIn("editor");
             SetEditorRights(admin, "Lists", "allowView", "allowCreate");
             string own = CreateList(editor, "Lists");
             SetEditorRights(admin, "Lists");
@@ -93,40 +93,26 @@ namespace Telerik.Lists.Tests
             Assert.DoesNotContain("ProviderDropDownList", editor.Html);
         }
 
-        private SiteClient SignIn(string user)
-        {
-            SiteClient browser = this.site.NewClient();
-            Assert.True(browser.SignIn(user, user));
-            return browser;
-        }
-
-        private static string Field(SiteClient browser, string suffix)
-        {
-            return Regex.Match(browser.Html, "name=\"([^\"]*\\" + suffix + ")\"").Groups[1].Value;
-        }
-
         private static string CreateList(SiteClient browser, string provider)
         {
             string name = "Recent" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            browser.Get(Module + provider + "&route=ListsControlPanel.AllListsView.ListInsert%601");
-            browser.Post(Field(browser, "$listName"), name, Field(browser, "$createButton"), "Create");
-            Assert.True(browser.Error == null, browser.Error);
+            browser.CreateList(provider, name);
             return name;
         }
 
         private static void ChooseProvider(SiteClient browser, string provider)
         {
             browser.Get(Dashboard);
-            browser.Post(Field(browser, "$ProviderDropDownList"), provider, Field(browser, "$SaveListButton"), "Save");
+            browser.Post(browser.Field("ProviderDropDownList"), provider, browser.Field("SaveListButton"), "Save");
         }
 
         /// <summary>Sets the Editors' rights on the provider to exactly the given boxes (e.g. "allowView").</summary>
         private static void SetEditorRights(SiteClient admin, string provider, params string[] boxes)
         {
             admin.Get(Module + provider + "&route=ListsControlPanel.PermissionsView%601");
-            string roles = Field(admin, "$roles");
+            string roles = admin.Field("roles");
             admin.PostBack(roles, null, roles, "Editors");
-            List<string> fields = new List<string> { Field(admin, "$save"), "Save" };
+            List<string> fields = new List<string> { admin.Field("save"), "Save" };
             foreach (Match box in Regex.Matches(admin.Html, "name=\"([^\"]*\\$((allow|deny)\\w+))\""))
                 fields.AddRange(new[] { box.Groups[1].Value, boxes.Contains(box.Groups[2].Value) ? "on" : null });
             admin.Post(fields.ToArray());

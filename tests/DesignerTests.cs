@@ -17,8 +17,7 @@ namespace Telerik.Lists.Tests
         public DesignerTests(SiteFixture site)
         {
             this.site = site;
-            this.browser = site.NewClient();
-            Assert.True(this.browser.SignIn("admin", "admin"));
+            this.browser = site.SignIn("admin");
         }
 
         [Fact]
@@ -34,9 +33,9 @@ namespace Telerik.Lists.Tests
         public void ChoosingAProviderShowsItsListsAndTheDisplayTakesIt()
         {
             string name = "Prov-" + Guid.NewGuid().ToString("N");
-            string id = CreateList("Lists2", name);
+            string id = this.browser.CreateList("Lists2", name);
             OpenPicker();
-            string providers = Field("$providersList");
+            string providers = this.browser.Field("providersList");
 
             this.browser.PostBack(providers, null, providers, "Lists2");
             Click(name, "select");
@@ -52,7 +51,7 @@ namespace Telerik.Lists.Tests
             string prefix = "Page-" + Guid.NewGuid().ToString("N") + "-";
             string id = null;
             for (int i = 0; i < 11; i++)
-                id = CreateList("Lists", prefix + i);
+                id = this.browser.CreateList("Lists", prefix + i);
             OpenPicker();
 
             for (int page = 2; !this.browser.Html.Contains(">" + prefix + "10</td>"); page++)
@@ -67,7 +66,7 @@ namespace Telerik.Lists.Tests
         public void ChosenListsAreAddedRemovedReorderedAndApplied()
         {
             string prefix = "Pick-" + Guid.NewGuid().ToString("N") + "-";
-            string[] ids = new[] { "a", "b", "c" }.Select(n => CreateList("Lists", prefix + n)).ToArray();
+            string[] ids = new[] { "a", "b", "c" }.Select(n => this.browser.CreateList("Lists", prefix + n)).ToArray();
             OpenPicker();
 
             Click(prefix + "a", "select");
@@ -86,7 +85,7 @@ namespace Telerik.Lists.Tests
         public void TheDesignerShowsTheListsRemovesOneAndChangesTheMode()
         {
             string prefix = "Shown-" + Guid.NewGuid().ToString("N") + "-";
-            string a = CreateList("Lists", prefix + "a"), b = CreateList("Lists", prefix + "b");
+            string a = this.browser.CreateList("Lists", prefix + "a"), b = this.browser.CreateList("Lists", prefix + "b");
             Open("ProviderName=Lists\nMode=SimpleList\nListsIds=" + a + ";" + b + ";");
             Assert.True(this.browser.Html.IndexOf(prefix + "a") < this.browser.Html.IndexOf(prefix + "b"));
 
@@ -94,9 +93,9 @@ namespace Telerik.Lists.Tests
             Assert.DoesNotContain(prefix + "a", this.browser.Html);
             Assert.Equal(b + ";", Saved("ListsIds"));
 
-            this.browser.PostBack(Field("$Mode"), null, Field("$Mode"), "PageList");
+            this.browser.PostBack(this.browser.Field("Mode"), null, this.browser.Field("Mode"), "PageList");
             Assert.Equal("PageList", Saved("Mode"));
-            this.browser.PostBack(Field("$AllModes"), null, Field("$AllModes"), "2");
+            this.browser.PostBack(this.browser.Field("AllModes"), null, this.browser.Field("AllModes"), "2");
             Assert.Equal("ExpandableLists", Saved("Mode"));
         }
 
@@ -104,7 +103,7 @@ namespace Telerik.Lists.Tests
         public void TheViewAndEditLinksOpenTheControlPanel()
         {
             string name = "View-" + Guid.NewGuid().ToString("N");
-            Open("ListsIds=" + CreateList("Lists", name) + ";");
+            Open("ListsIds=" + this.browser.CreateList("Lists", name) + ";");
 
             Click(name, "View");
             Match redirect = Regex.Match(this.browser.Html, "parent.location='([^']+)'");
@@ -114,18 +113,9 @@ namespace Telerik.Lists.Tests
             Assert.Contains(name, this.browser.Html);
 
             this.browser.Get(DesignPage);
-            string edit = Regex.Match(this.browser.Html, "id=\"[^\"]*_edit\"[^>]* href=\"([^\"]+)\"").Groups[1].Value;
-            this.browser.Get(new Uri(this.browser.Url, System.Web.HttpUtility.HtmlDecode(edit)).ToString());
+            this.browser.Get(new Uri(this.browser.Url, this.browser.Link("edit")).ToString());
             Assert.Null(this.browser.Error);
             Assert.Contains("<h2>All lists</h2>", this.browser.Html);
-        }
-
-        /// <summary>Creates a list on the control panel and gives its id.</summary>
-        private string CreateList(string provider, string name)
-        {
-            this.browser.Get("Sitefinity/Admin/Modules.aspx?module=Lists&provider=" + provider + "&route=ListsControlPanel.AllListsView.ListInsert`1");
-            this.browser.Post(Field("$listName"), name, Field("$createButton"), "Create");
-            return Regex.Match(this.browser.Url.Query, "Param=([-0-9a-f]+)").Groups[1].Value;
         }
 
         /// <summary>Opens the design page on the saved properties given (none: a new display).</summary>
@@ -143,13 +133,13 @@ namespace Telerik.Lists.Tests
         private void OpenPicker()
         {
             Open(null);
-            this.browser.Post(Field("$picker"), "Choose lists");
+            this.browser.Post(this.browser.Field("picker"), "Choose lists");
             Assert.Null(this.browser.Error);
         }
 
         private void Ok()
         {
-            this.browser.Post(Field("$ok"), "OK");
+            this.browser.Post(this.browser.Field("ok"), "OK");
             Assert.Null(this.browser.Error);
         }
 
@@ -161,11 +151,6 @@ namespace Telerik.Lists.Tests
             Assert.True(link.Success, command + " " + name);
             this.browser.PostBack(link.Groups["target"].Value, link.Groups["argument"].Value);
             Assert.Null(this.browser.Error);
-        }
-
-        private string Field(string suffix)
-        {
-            return Regex.Match(this.browser.Html, "name=\"([^\"]*" + Regex.Escape(suffix) + ")\"").Groups[1].Value;
         }
 
         private string Saved(string property)

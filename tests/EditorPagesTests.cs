@@ -20,13 +20,6 @@ namespace Telerik.Lists.Tests
             this.site = site;
         }
 
-        private SiteClient Admin()
-        {
-            SiteClient browser = this.site.NewClient();
-            Assert.True(browser.SignIn("admin", "admin"));
-            return browser;
-        }
-
         private static void Created(SiteClient browser, string name)
         {
             browser.Get("Sitefinity/Admin/Editors.aspx");
@@ -43,7 +36,7 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void NamedListEditorCreatesAndRenamesAListButRefusesAnEmptyTitle()
         {
-            SiteClient browser = Admin();
+            SiteClient browser = this.site.SignIn("admin");
             Created(browser, "");
             Assert.Equal("", browser.Url.Query);
             Assert.Contains("Required field", browser.Html);
@@ -60,7 +53,7 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void ListItemEditorAddsAndEditsAnItem()
         {
-            SiteClient browser = Admin();
+            SiteClient browser = this.site.SignIn("admin");
             Created(browser, "Items " + Guid.NewGuid());
             SaveItem(browser, "First", "one");
             Match link = Regex.Match(browser.Html, "href=\"(Editors.aspx[^\"]*ItemId=[^\"]*)\">First<");
@@ -78,7 +71,7 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void ExportThenImportIntoTheOtherProviderGivesTheSameListsAndItems()
         {
-            SiteClient browser = Admin();
+            SiteClient browser = this.site.SignIn("admin");
             string name = "Exported " + Guid.NewGuid();
             Created(browser, name);
             SaveItem(browser, "b", "2");

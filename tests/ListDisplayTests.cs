@@ -121,17 +121,15 @@ namespace Telerik.Lists.Tests
 
         private string CreateList(string provider, string name, params string[] headlines)
         {
-            SiteClient admin = this.site.NewClient();
-            Assert.True(admin.SignIn("admin", "admin"));
-            admin.Get("Sitefinity/Admin/Modules.aspx?module=Lists&provider=" + provider + "&route=ListsControlPanel.AllListsView.ListInsert%601");
-            admin.Post(Field(admin, "listName"), name, Field(admin, "createButton"), "Create this list");
+            SiteClient admin = this.site.SignIn("admin");
+            string id = admin.CreateList(provider, name);
             Uri itemInsert = admin.Url;
             foreach (string headline in headlines)
             {
                 Assert.True(admin.Get(itemInsert.AbsoluteUri) == HttpStatusCode.OK, admin.Error);
-                admin.PostBack(Field(admin, "saveButton"), null, Field(admin, "headline"), headline, Field(admin, "content"), "Text of " + headline);
+                admin.PostBack(admin.Field("saveButton"), null, admin.Field("headline"), headline, admin.Field("content"), "Text of " + headline);
             }
-            return HttpUtility.ParseQueryString(itemInsert.Query)["Param"];
+            return id;
         }
 
         private SiteClient Show(string mode, string ids, params string[] lines)
@@ -142,11 +140,6 @@ namespace Telerik.Lists.Tests
             SiteClient page = this.site.NewClient();
             Assert.True(page.Get("Lists.aspx") == HttpStatusCode.OK, page.Error ?? page.Html);
             return page;
-        }
-
-        private static string Field(SiteClient page, string id)
-        {
-            return Regex.Match(page.Html, "[\"';]([\\w$]*\\$" + id + ")[\"'&]").Groups[1].Value;
         }
 
         private static string Target(SiteClient page, string after)

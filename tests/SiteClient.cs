@@ -91,6 +91,32 @@ namespace Telerik.Lists.Tests
             return this.Status == HttpStatusCode.OK && !this.Url.AbsolutePath.EndsWith("/Login.aspx", StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>The form name (or postback target) of the control with the ID on the last page.</summary>
+        public string Field(string id)
+        {
+            return Regex.Match(this.Html, @"(?:name=""|__doPostBack\(&#39;)([\w$]+\$" + Regex.Escape(id) + ")[\"&]").Groups[1].Value;
+        }
+
+        /// <summary>The address of the link with the ID on the last page.</summary>
+        public string Link(string id)
+        {
+            return HttpUtility.HtmlDecode(Regex.Match(this.Html, "id=\"[\\w]*_" + id + "\"[^>]* href=\"([^\"]*)\"").Groups[1].Value);
+        }
+
+        /// <summary>
+        /// Creates a list with the "Create a list" link of the provider's control panel and gives
+        /// its id; the browser is then on the list's add-item view.
+        /// </summary>
+        public string CreateList(string provider, string name)
+        {
+            Get("Sitefinity/Admin/Modules.aspx?module=Lists&provider=" + provider);
+            Get(Link("newListButton"));
+            Post(Field("listName"), name, Field("createButton"), "Create this list");
+            if (this.Status != HttpStatusCode.OK || this.Error != null)
+                throw new InvalidOperationException(this.Status + ": " + this.Error);
+            return HttpUtility.ParseQueryString(this.Url.Query)["Param"];
+        }
+
         private Uri Resolve(string path)
         {
             Uri absolute;

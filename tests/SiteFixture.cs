@@ -77,6 +77,14 @@ namespace Telerik.Lists.Tests
             return new SiteClient(this.Url);
         }
 
+        /// <summary>A new browser signed in as the user, whose password is the user name.</summary>
+        public SiteClient SignIn(string user)
+        {
+            SiteClient browser = NewClient();
+            Assert.True(browser.SignIn(user, user));
+            return browser;
+        }
+
         public void Dispose()
         {
             if (!this.process.HasExited)

@@ -16,8 +16,7 @@ namespace Telerik.Lists.Tests
         [Fact]
         public void TheAdminSignsInAndOpensTheModulePage()
         {
-            SiteClient browser = this.site.NewClient();
-            Assert.True(browser.SignIn("admin", "admin"));
+            SiteClient browser = this.site.SignIn("admin");
 
             HttpStatusCode status = browser.Get("Sitefinity/Admin/Modules.aspx?module=Lists");
             Assert.True(status == HttpStatusCode.OK, status + ": " + browser.Error);
