@@ -414,23 +414,34 @@ namespace Telerik.Cms.Web.UI
 
         public void NavigateHostCommand<TView>(string param)
         {
-            Context.Response.Redirect(CreateHostViewCommand<TView>(param), false);
-            Context.ApplicationInstance.CompleteRequest();
+            Navigate(CreateHostViewCommand<TView>(param));
         }
 
         /// <summary>The URL that shows the view at the end of path, the root view first.</summary>
         public string CreateRootViewCommand(string param, Type[] path)
         {
+            return PageUrl(this.Root.CurrentProviderName, string.Join(".", path.Select(t => t.Name).ToArray()), param);
+        }
+
+        /// <summary>The URL of this page for the provider, showing the view of the route (null: the first views) with param.</summary>
+        internal string PageUrl(string provider, string route, string param)
+        {
             NameValueCollection query = HttpUtility.ParseQueryString(Context.Request.Url.Query);
             foreach (string key in new[] { RouteKey, ParamKey, "Id", "provider" })
                 query.Remove(key);
-            string provider = this.Root.CurrentProviderName;
             if (!string.IsNullOrEmpty(provider))
                 query["provider"] = provider;
-            query[RouteKey] = string.Join(".", path.Select(t => t.Name).ToArray());
+            if (route != null)
+                query[RouteKey] = route;
             if (!string.IsNullOrEmpty(param))
                 query[ParamKey] = param;
             return Context.Request.Path + "?" + query;
+        }
+
+        internal void Navigate(string url)
+        {
+            Context.Response.Redirect(url, false);
+            Context.ApplicationInstance.CompleteRequest();
         }
 
         internal virtual string CurrentProviderName
@@ -583,12 +594,7 @@ namespace Telerik.Cms.Web.UI.Backend
         {
             set
             {
-                NameValueCollection query = HttpUtility.ParseQueryString(Context.Request.Url.Query);
-                foreach (string key in new[] { RouteKey, ParamKey, "Id" })
-                    query.Remove(key);
-                query["provider"] = GetProviderNames().Contains(value) ? value : this.ProviderName;
-                Context.Response.Redirect(Context.Request.Path + "?" + query, false);
-                Context.ApplicationInstance.CompleteRequest();
+                Navigate(PageUrl(GetProviderNames().Contains(value) ? value : this.ProviderName, null, null));
             }
             get
             {
