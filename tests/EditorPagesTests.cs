@@ -55,12 +55,12 @@ namespace Telerik.Lists.Tests
         {
             SiteClient browser = this.site.SignIn("admin");
             Created(browser, "Items " + Guid.NewGuid());
-            SaveItem(browser, "First", "one");
+            SaveItem(browser, "First", "<b>the shirts</b>");
             Match link = Regex.Match(browser.Html, "href=\"(Editors.aspx[^\"]*ItemId=[^\"]*)\">First<");
             Assert.True(link.Success, browser.Html);
 
             browser.Get("Sitefinity/Admin/" + WebUtility.HtmlDecode(link.Groups[1].Value));
-            Assert.Contains(">one</textarea>", browser.Html);
+            Assert.Contains(">&lt;b&gt;the shirts&lt;/b&gt;</textarea>", browser.Html);
             SaveItem(browser, "Second", "two");
             Assert.Contains(">Second</a>", browser.Html);
             Assert.DoesNotContain(">First<", browser.Html);

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" %>
+<%@ Page Language="C#" ValidateRequest="false" %>
 <script runat="server">
     // A page author's page: a list editor for ?ListId (none: a new list) and an item editor that
     // adds to that list, or edits ?ItemId; the list's items link to their editor.
