@@ -62,6 +62,7 @@ namespace Telerik.Lists.Tests
         public void ADefaultProviderChosenInTheSettingPanelIsTheModulesProvider()
         {
             SiteClient admin = this.site.SignIn("admin");
+            string inLists2 = CreateList(admin, "Lists2"), inLists = CreateList(admin, "Lists");
             try
             {
                 ChooseProvider(admin, "Lists2");
@@ -70,6 +71,14 @@ namespace Telerik.Lists.Tests
                 // The export page preselects the provider of new ListManager().
                 admin.Get("Sitefinity/Admin/ExportImport.aspx");
                 Assert.Matches("<option selected=\"selected\" value=\"Lists2\">", admin.Html);
+
+                // The module page without a provider opens on it, newest lists first.
+                admin.Get("Sitefinity/Admin/Modules.aspx?module=Lists");
+                Assert.Matches("<option selected=\"selected\" value=\"Lists2\">", admin.Html);
+                admin.PostBack(admin.Field("allLists"), "Sort$Created");
+                admin.PostBack(admin.Field("allLists"), "Sort$Created");
+                Assert.Contains(inLists2, admin.Html);
+                Assert.DoesNotContain(inLists, admin.Html);
             }
             finally
             {

@@ -152,10 +152,12 @@ namespace Telerik.Lists.WebControls.Admin
 		/// <returns></returns>
 		protected override string GetDefaultProviderName()
 		{
-			// The default provider is offered only to users with View rights on its security root.
-			// Otherwise an empty name is returned, so no provider is preselected for them.
-			GlobalPermission readOnlyPermission = new GlobalPermission((GlobalPermissions)ListManager.SecurityRoots[ConfigHelper.Handler.DefaultProvider], CrudRights.View);
-			return readOnlyPermission.CheckDemand() ? ConfigHelper.Handler.DefaultProvider : string.Empty;
+			// The default provider (the user's saved one, else the configured one) is offered only
+			// to users with View rights on its security root. Otherwise an empty name is returned,
+			// so no provider is preselected for them.
+			string defaultProvider = new ListManager().DefaultProvider;
+			GlobalPermission readOnlyPermission = new GlobalPermission((GlobalPermissions)ListManager.SecurityRoots[defaultProvider], CrudRights.View);
+			return readOnlyPermission.CheckDemand() ? defaultProvider : string.Empty;
 		}
 
 		/// <summary>
