@@ -87,6 +87,21 @@ namespace Telerik.Lists.Tests
         }
 
         [Fact]
+        public void AClosedBoxComesBackThroughTheDashboardSettings()
+        {
+            SiteClient admin = this.site.SignIn("admin");
+            admin.Get(Dashboard);
+            Assert.Matches("checked=\"checked\"[^>]*/><label for=\"dashboardSettings_0\">Show last modified lists</label>", admin.Html);
+            admin.PostBack(admin.Field("close"), "");
+            admin.Get(Dashboard);
+            Assert.DoesNotContain("_items\"", admin.Html);
+            Assert.DoesNotContain("checked", admin.Html);
+
+            admin.Post("dashboardSettings$0", "showLastModifiedLists", "saveDashboardSettings", "Save");
+            Assert.Contains("_items\"", admin.Html);
+        }
+
+        [Fact]
         public void AUserWithoutViewRightsGetsNoneOfIt()
         {
             SiteClient admin = this.site.SignIn("admin"), editor = this.site.SignIn("editor");
@@ -100,6 +115,7 @@ namespace Telerik.Lists.Tests
             Assert.DoesNotContain(own, editor.Html);
             Assert.DoesNotContain("rowsPerPage", editor.Html);
             Assert.DoesNotContain("ProviderDropDownList", editor.Html);
+            Assert.DoesNotContain("dashboardSettings", editor.Html);
         }
 
         private static string CreateList(SiteClient browser, string provider)

@@ -1,7 +1,8 @@
 <%@ Page Language="C#" %>
 <script runat="server">
     // The CMS's part: the signed-in user's dashboard shows the module's boxes, the user's recent
-    // items and, when the module offers it to this user, the module's personal setting panel.
+    // items, the module's dashboard settings (which boxes show) and, when the module offers it to
+    // this user, the module's personal setting panel.
     Telerik.Lists.ListModule module = new Telerik.Lists.ListModule();
 
     protected override void OnInit(EventArgs e)
@@ -13,6 +14,9 @@
             ((Control)item).ID = "box" + i++;
             boxes.Controls.Add((Control)item);
         }
+        foreach (var entry in module.DashboardSettings)
+            dashboardSettings.Items.Add(new ListItem(entry.Value, entry.Key));
+        dashboardSection.Visible = dashboardSettings.Items.Count > 0;
         Telerik.Personalization.IPersonalizationSetting setting = module.CreateSettingPanel();
         if (setting.CanBecomeVisible)
         {
@@ -24,9 +28,19 @@
         }
     }
 
+    protected void SaveDashboardSettings(object sender, EventArgs e)
+    {
+        foreach (ListItem entry in dashboardSettings.Items)
+            Telerik.Personalization.PersonalizationManager.DefaultInstance.SaveGlobalValue(entry.Value, entry.Selected);
+        Response.Redirect(Request.RawUrl);
+    }
+
     protected override void OnPreRender(EventArgs e)
     {
         base.OnPreRender(e);
+        foreach (ListItem entry in dashboardSettings.Items)
+            entry.Selected = Telerik.Personalization.PersonalizationManager.DefaultInstance.GetGlobalValue<bool>(entry.Value,
+                Telerik.Personalization.Configuration.ConfigHelper.Handler.DashboardVisibilitySettings.IsVisible(entry.Value));
         recent.DataSource = module.GetRecentItems(User.Identity.Name, 10);
         recent.DataBind();
     }
@@ -45,6 +59,11 @@
       <ItemTemplate><li><asp:HyperLink runat="server" NavigateUrl='<%# Eval("Url") %>' Text='<%# Server.HtmlEncode((string)Eval("Title")) %>' /> (<%# Eval("Type") %>)</li></ItemTemplate>
       <FooterTemplate></ul></FooterTemplate>
     </asp:Repeater>
+    <asp:PlaceHolder ID="dashboardSection" runat="server">
+      <h2>Dashboard settings</h2>
+      <asp:CheckBoxList ID="dashboardSettings" runat="server" EnableViewState="false" />
+      <asp:Button ID="saveDashboardSettings" runat="server" Text="Save" OnClick="SaveDashboardSettings" />
+    </asp:PlaceHolder>
     <asp:PlaceHolder ID="settings" runat="server" />
     <p><asp:Literal ID="message" runat="server" /></p>
   </form>
