@@ -147,14 +147,16 @@ namespace Telerik.Lists
 			get 
 			{
 				// One GlobalPermissions root per provider name, built once from Providers and
-				// never refreshed if providers change later.
+				// never refreshed if providers change later. The dictionary is filled before it is
+				// published, so a concurrent first call never sees it half built.
 				if (securityRoots == null)
 				{
-                    securityRoots = new Dictionary<string, ISecured>(ListManager.Providers.Count);
+                    Dictionary<string, ISecured> roots = new Dictionary<string, ISecured>(ListManager.Providers.Count);
                     foreach (string key in ListManager.Providers.Keys)
                     {
-                        securityRoots.Add(key, new GlobalPermissions(key));
+                        roots.Add(key, new GlobalPermissions(key));
                     }
+                    securityRoots = roots;
                 }
                 return securityRoots;
 			}

@@ -86,12 +86,18 @@ namespace Telerik.Lists.Tests
         {
             string prefix = "Shown-" + Guid.NewGuid().ToString("N") + "-";
             string a = this.browser.CreateList("Lists", prefix + "a"), b = this.browser.CreateList("Lists", prefix + "b");
-            Open("ProviderName=Lists\nMode=SimpleList\nListsIds=" + a + ";" + b + ";");
+            // The first id is that of a list since deleted: the grid shows no row for it.
+            string deleted = Guid.NewGuid().ToString();
+            Open("ProviderName=Lists\nMode=SimpleList\nListsIds=" + deleted + ";" + a + ";" + b + ";");
             Assert.True(this.browser.Html.IndexOf(prefix + "a") < this.browser.Html.IndexOf(prefix + "b"));
 
             Click(prefix + "a", "Remove");
             Assert.DoesNotContain(prefix + "a", this.browser.Html);
-            Assert.Equal(b + ";", Saved("ListsIds"));
+            Assert.Equal(deleted + ";" + b + ";", Saved("ListsIds"));
+            this.browser.Post(this.browser.Field("picker"), "Choose lists");
+            Click(prefix + "b", "remove");
+            Ok();
+            Assert.Equal(deleted + ";", Saved("ListsIds"));
 
             this.browser.PostBack(this.browser.Field("Mode"), null, this.browser.Field("Mode"), "PageList");
             Assert.Equal("PageList", Saved("Mode"));

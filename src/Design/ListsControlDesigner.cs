@@ -254,20 +254,25 @@ namespace Telerik.Lists.Design
                         this.selectedIds = new List<Guid>();
                     }
 
-                    // Rows are bound in the order returned by the provider, while row commands
-                    // index into selectedIds, so both assume the provider keeps the requested
-                    // order.
+                    // Rows are bound in the order returned by the provider, which leaves out
+                    // lists since deleted, so row commands take the list id from the row's data
+                    // key rather than from selectedIds by position.
                     this.cnt.SelectedLists.DataSource = this.manager.GetListsByIds(this.selectedIds.ToArray());
+                    this.cnt.SelectedLists.DataKeyNames = new string[] { "ID" };
                     this.cnt.SelectedLists.RowCommand += this.SelectedLists_RowCommand;
                     this.cnt.SelectedLists.RowDataBound += this.SelectedLists_RowDataBound;
 
-                    this.cnt.Mode.AutoPostBack = true;
-                    this.cnt.Mode.SelectedIndexChanged += this.Mode_SelectedIndexChanged;
                     // SetMode selects the item whose value equals the enum name; when none
-                    // matches, nothing stays selected.
+                    // matches, nothing stays selected. Mode and AllModes are optional.
                     string modeName = this.component.Mode.ToString();
-                    this.SetMode(modeName, this.cnt.Mode);
+                    if (this.cnt.Mode != null)
+                    {
+                        this.cnt.Mode.AutoPostBack = true;
+                        this.cnt.Mode.SelectedIndexChanged += this.Mode_SelectedIndexChanged;
+                        this.SetMode(modeName, this.cnt.Mode);
+                    }
 
+                    if (this.cnt.AllModes != null)
                     {
                         prop = this.properties.Find("Mode", false);
 
@@ -279,18 +284,22 @@ namespace Telerik.Lists.Design
                         this.BindAllModesDropDown(modeName, prop);
                     }
 
-                    this.cnt.Edit.NavigateUrl = this.CreateRootViewCommand(string.Empty, new Type[] { typeof(ListsControlPanel), typeof(AllListsView), typeof(ListsAll<AllListsView>) });
+                    // The edit link is optional.
+                    if (this.cnt.Edit != null)
+                    {
+                        this.cnt.Edit.NavigateUrl = this.CreateRootViewCommand(string.Empty, new Type[] { typeof(ListsControlPanel), typeof(AllListsView), typeof(ListsAll<AllListsView>) });
 
-                    // Users without View rights get no edit link at all.
-                    if (!(this.manager.GetPermission(Telerik.Security.Permissions.CrudRights.View).CheckDemand()))
-                    {
-                        this.cnt.Edit.Visible = false;
-                    }
-                    else
-                    {
-                        // Cancelling the confirm refreshes the designer host and navigates the
-                        // parent window to the Lists module instead of following the link.
-                        this.cnt.Edit.Attributes.Add("onclick", "if(confirm('" + Messages.SavePropertyChanges + "')){return true;}else{parent.controlManager.Refresh(); parent.location='Modules.aspx?module=Lists'; return false;}");
+                        // Users without View rights get no edit link at all.
+                        if (!(this.manager.GetPermission(Telerik.Security.Permissions.CrudRights.View).CheckDemand()))
+                        {
+                            this.cnt.Edit.Visible = false;
+                        }
+                        else
+                        {
+                            // Cancelling the confirm refreshes the designer host and navigates the
+                            // parent window to the Lists module instead of following the link.
+                            this.cnt.Edit.Attributes.Add("onclick", "if(confirm('" + Messages.SavePropertyChanges + "')){return true;}else{parent.controlManager.Refresh(); parent.location='Modules.aspx?module=Lists'; return false;}");
+                        }
                     }
                 }
             }
@@ -367,13 +376,13 @@ namespace Telerik.Lists.Design
         }
         private void SelectedLists_RowCommand(object sender, GridViewCommandEventArgs e)
         {
-            // The command argument is the row index, which maps to selectedIds by position.
+            // The command argument is the row index, and the row's data key is the list id.
             int index = Convert.ToInt32(e.CommandArgument);
-            Guid id = this.selectedIds[index];
+            Guid id = (Guid)this.cnt.SelectedLists.DataKeys[index].Value;
             switch (e.CommandName)
             {
                 case "Remove":
-                    this.selectedIds.RemoveAt(index);
+                    this.selectedIds.Remove(id);
                     this.component.ListsIds = this.selectedIds.ToArray();
                     this.OnPropertyChanged(EventArgs.Empty);
                     this.RecreateChildControls();
@@ -396,8 +405,7 @@ namespace Telerik.Lists.Design
                 }
                 else
                 {
-                    int index = e.Row.RowIndex;
-                    Guid id = this.selectedIds[index];
+                    Guid id = ((INamedList)e.Row.DataItem).ID;
 
                     WebControl link = (WebControl)e.Row.Cells[1].Controls[0];
                     if (link != null)

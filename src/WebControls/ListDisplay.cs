@@ -904,17 +904,16 @@ namespace Telerik.Lists.WebControls
         protected virtual void CreateRotatingLists(IList dataSource, RotatingListContainer rotCnt)
         {
             this.SetCssAssemblyInfo(rotCnt);
-            // The control's own Height and Width override the rotator's size only when the
-            // template already gave the rotator a non-empty size. A rotator with no size in its
-            // template keeps it empty here.
-            if (rotCnt.ListsRotator.Height != Unit.Empty)
+            // The control's own Height and Width, when set, override the rotator's size, whether
+            // or not the template gave the rotator one.
+            if (rotCnt.ListsRotator.Height != this.Height)
             {
                 if (!this.Height.IsEmpty)
                 {
                     rotCnt.ListsRotator.Height = this.Height;
                 }
             }
-            if (rotCnt.ListsRotator.Width != Unit.Empty)
+            if (rotCnt.ListsRotator.Width != this.Width)
             {
                 if (!this.Width.IsEmpty)
                 {

@@ -238,6 +238,10 @@ namespace Telerik.Lists.WebControls
 
 		private void Button_Command(object sender, CommandEventArgs e)
 		{
+			// A post without client script raises Command even with empty required fields: their
+			// validators are honoured here too.
+			if (e.CommandName != "Cancel" && !Page.IsValid)
+				return;
 			switch (e.CommandName)
 			{
 				case "Cancel":
@@ -306,13 +310,13 @@ namespace Telerik.Lists.WebControls
 				listElement.Controls.Add(listItem);
 
 				TextBox headline = new TextBox();
+				headline.ID = "headline";
 
 				Label lblHeadline = new Label();
 				lblHeadline.AssociatedControlID = headline.ID;
 				lblHeadline.Text = Messages.ItemHeadline;
 				listItem.Controls.Add(lblHeadline);
 
-				headline.ID = "headline";
 				listItem.Controls.Add(headline);
 
 				RequiredFieldValidator headlineReq = new RequiredFieldValidator();
@@ -325,13 +329,13 @@ namespace Telerik.Lists.WebControls
 				listElement.Controls.Add(listItem);
 
 				RadEditor content = new RadEditor();
+				content.ID = "content";
 
 				Label lblContent = new Label();
 				lblContent.AssociatedControlID = content.ID;
 				lblContent.Text = Messages.ItemContent;
 				listItem.Controls.Add(lblContent);
 
-				content.ID = "content";
 				listItem.Controls.Add(content);
 
 				RequiredFieldValidator contentReq = new RequiredFieldValidator();

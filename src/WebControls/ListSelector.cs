@@ -302,8 +302,10 @@ namespace Telerik.Lists.WebControls
 			cntDialog.Lists.DataKeyNames = new string[] { "ID" };
 			cntDialog.Lists.RowCommand += Lists_RowCommand;
 
-			// The selected grid is filled from the ids in their stored order.
+			// The selected grid is filled from the ids in their stored order, less those of lists
+			// since deleted; its data keys give each row's list id.
 			cntDialog.SelectedLists.DataSource = manager.GetListsByIds(Value);
+			cntDialog.SelectedLists.DataKeyNames = new string[] { "ID" };
 			cntDialog.SelectedLists.RowCommand += SelectedLists_RowCommand;
 			cntDialog.SelectedLists.DataBound += SelectedLists_DataBound;
 
@@ -349,10 +351,10 @@ namespace Telerik.Lists.WebControls
 
 		private void SelectedLists_RowCommand(object sender, GridViewCommandEventArgs e)
 		{
-			// The row index is used as an index into selectedIds, which relies on the grid rows
-			// being in the same order as the ids.
-			int selectedIndex = Convert.ToInt32(e.CommandArgument);
-			Guid id = selectedIds[selectedIndex];
+			// The row's data key gives the list id, and its position in selectedIds, which may
+			// also hold ids of lists since deleted that have no row.
+			Guid id = (Guid)((GridView)sender).DataKeys[Convert.ToInt32(e.CommandArgument)].Value;
+			int selectedIndex = selectedIds.IndexOf(id);
 
 			switch (e.CommandName)
 			{
@@ -362,7 +364,7 @@ namespace Telerik.Lists.WebControls
 					break;
 
 				case "moveUp":
-					selectedIds.RemoveAt(Convert.ToInt32(e.CommandArgument));
+					selectedIds.RemoveAt(selectedIndex);
 					// Example: moving index 2 up removes it and inserts it at index 1. Index 0
 					// cannot move up because its button is hidden.
 					selectedIds.Insert(selectedIndex - 1, id);
@@ -370,7 +372,7 @@ namespace Telerik.Lists.WebControls
 					break;
 
 				case "moveDown":
-					selectedIds.RemoveAt(Convert.ToInt32(e.CommandArgument));
+					selectedIds.RemoveAt(selectedIndex);
 					// Example: moving index 1 down in three items removes it and inserts it at
 					// index 2. The last row's down button is hidden.
 					selectedIds.Insert(selectedIndex + 1, id);
@@ -536,7 +538,7 @@ namespace Telerik.Lists.WebControls
 
 		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
 		{
-			return ((destinationType == typeof(InstanceDescriptor)) || base.CanConvertTo(context, destinationType));
+			return ((destinationType == typeof(string)) || base.CanConvertTo(context, destinationType));
 		}
 
 		public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
