@@ -325,9 +325,9 @@ namespace Telerik.Lists.WebControls.Admin
 		/// <param name="e">An EventArgs object that contains the event data.</param>
         private void Providers_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // The field is set before the rebuild, because CreateChildControls does not read the
-            // query string on a postback.
-            providerName = ((ListControl)sender).SelectedValue;
+            // The provider is set before the rebuild, because CreateChildControls does not read
+            // the query string on a postback; the property drops the old provider's template.
+            this.ProviderName = ((ListControl)sender).SelectedValue;
 
             ((ControlPanel)(IControlPanel)this.ControlPanel).ProviderName = providerName;
             
@@ -355,9 +355,8 @@ namespace Telerik.Lists.WebControls.Admin
 					break;
 			}
 
-            // The default template puts the header first, so Controls[0] is taken as the root of
-            // the searched tree.
-            ChangeButtonCssClass(ctnCommandPanel.Controls[0].Controls, s);
+            // The whole container is searched, since the buttons sit below the header.
+            ChangeButtonCssClass(ctnCommandPanel.Controls, s);
 		}
 
         /// <summary>
@@ -367,8 +366,8 @@ namespace Telerik.Lists.WebControls.Admin
         /// <param name="obj">The object, toward we should compare the .ID of the buttons when changing the Css class.</param>
         private void ChangeButtonCssClass(ControlCollection coll, object obj)
         {
-            // The search goes down only through PlaceHolders, so buttons nested inside other kinds
-            // of controls are not restyled.
+            // The search goes down through every control, so buttons nested inside other
+            // controls are restyled too.
             foreach (Control c in coll)
             {
                 if (c is LinkButton)
@@ -381,7 +380,7 @@ namespace Telerik.Lists.WebControls.Admin
                     else
                         btn.CssClass = "";
                 }
-                else if (c is PlaceHolder)
+                else
                     ChangeButtonCssClass(c.Controls, obj);
             }
         }
@@ -440,8 +439,7 @@ namespace Telerik.Lists.WebControls.Admin
                 menu.Controls.Add(lists);
 
 
-                // The PlaceHolder wraps the permissions command, so the CSS search reaches the
-                // button inside it.
+                // The PlaceHolder wraps the permissions command.
                 PlaceHolder permissionsCommand = new PlaceHolder();
                 permissionsCommand.ID = "permissionsCommand";
 

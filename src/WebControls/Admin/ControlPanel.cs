@@ -401,8 +401,11 @@ namespace Telerik.Lists.WebControls.Admin
 			{
 				cntAll.Message.Message = message;
 			}
-			cntAll.CreateNewEmpty.CommandName = "NewList";
-			cntAll.CreateNewEmpty.Command += new CommandEventHandler(Button_Command);
+			if (cntAll.CreateNewEmpty != null)
+			{
+				cntAll.CreateNewEmpty.CommandName = "NewList";
+				cntAll.CreateNewEmpty.Command += new CommandEventHandler(Button_Command);
+			}
 			Controls.Add(cntAll);
 		}
 
@@ -418,7 +421,8 @@ namespace Telerik.Lists.WebControls.Admin
 					}
 				}
 			}
-			e.Row.Cells[0].Enabled = manager.GetPermission(listId, CrudRights.Delete).CheckDemand();
+			if (e.Row.RowType == DataControlRowType.DataRow)
+				e.Row.Cells[0].Enabled = manager.GetPermission(((INamedList)e.Row.DataItem).ID, CrudRights.Delete).CheckDemand();
 		}
 
 		#endregion
@@ -446,7 +450,7 @@ namespace Telerik.Lists.WebControls.Admin
 			}
 			tmpLst.InstantiateIn(cntLst);
 
-			cntLst.ListItems.Visible = (mode == DisplayMode.ViewList || mode == DisplayMode.EditList || mode == DisplayMode.NewItem || mode == DisplayMode.ViewList);
+			cntLst.ListItems.Visible = (mode == DisplayMode.ViewList || mode == DisplayMode.EditList || mode == DisplayMode.NewItem || mode == DisplayMode.EditItem);
 			cntLst.ItemEditor.Visible = (mode == DisplayMode.NewItem || mode == DisplayMode.EditItem);
 			cntLst.ListEditor.Visible = (mode == DisplayMode.EditList || mode == DisplayMode.NewList);
 
@@ -612,7 +616,8 @@ namespace Telerik.Lists.WebControls.Admin
 
 		void dataSource_Deleted(object sender, ObjectDataSourceStatusEventArgs e)
 		{
-			cntAll.Message.Message = Resources.Messages.ListDeleted_Message;
+			if (cntAll.Message != null)
+				cntAll.Message.Message = Resources.Messages.ListDeleted_Message;
 			OnListChanged(EventArgs.Empty);
 		}
 
@@ -712,7 +717,8 @@ namespace Telerik.Lists.WebControls.Admin
 					IListItem li = manager.GetListItem(new Guid(e.CommandArgument.ToString()));
 					manager.DeleteListItem(new Guid(e.CommandArgument.ToString()));
 					r.DataBind();
-					cntLst.Message.Message = string.Format(Resources.Messages.ItemDeleted_Message, li.Headline);
+					if (cntLst.Message != null)
+						cntLst.Message.Message = string.Format(Resources.Messages.ItemDeleted_Message, li.Headline);
 					break;
 				case "edit":
 					manager.GetPermission(listId, CrudRights.Modify).Demand();
@@ -723,13 +729,15 @@ namespace Telerik.Lists.WebControls.Admin
 					manager.GetPermission(listId, CrudRights.Modify).Demand();
 					manager.MoveItemUp(new Guid(e.CommandArgument.ToString()));
 					r.DataBind();
-					cntLst.Message.Message = string.Format(Resources.Messages.ItemMoveUp_Message, manager.GetListItem(new Guid(e.CommandArgument.ToString())).Headline);
+					if (cntLst.Message != null)
+						cntLst.Message.Message = string.Format(Resources.Messages.ItemMoveUp_Message, manager.GetListItem(new Guid(e.CommandArgument.ToString())).Headline);
 					break;
 				case "moveDown":
 					manager.GetPermission(listId, CrudRights.Modify).Demand();
 					manager.MoveItemDown(new Guid(e.CommandArgument.ToString()));
 					r.DataBind();
-					cntLst.Message.Message = string.Format(Resources.Messages.ItemMoveDown_Message, manager.GetListItem(new Guid(e.CommandArgument.ToString())).Headline);
+					if (cntLst.Message != null)
+						cntLst.Message.Message = string.Format(Resources.Messages.ItemMoveDown_Message, manager.GetListItem(new Guid(e.CommandArgument.ToString())).Headline);
 					break;
 				case "AddNewListItem":
 					if (!manager.GetPermission(listId, CrudRights.Modify).CheckDemand() && !manager.GetPermission(listId, CrudRights.Create).CheckDemand())
@@ -837,22 +845,23 @@ namespace Telerik.Lists.WebControls.Admin
 					if (renameButton != null)
 					{
 						renameButton.CommandName = "Rename";
-					}
 
-					if (manager.GetPermission(listId, CrudRights.Modify).CheckDemand())
-					{
-						((Control)renameButton).Visible = true;
-					}
-					else
-					{
-						((Control)renameButton).Visible = false;
+						if (manager.GetPermission(listId, CrudRights.Modify).CheckDemand())
+						{
+							((Control)renameButton).Visible = true;
+						}
+						else
+						{
+							((Control)renameButton).Visible = false;
+						}
 					}
 
 				}
 				else
 				{
 					HtmlGenericControl pnlHeader = (HtmlGenericControl)e.Item.FindControl("pnlHeader");
-					pnlHeader.Visible = false;
+					if (pnlHeader != null)
+						pnlHeader.Visible = false;
 				}
 			}
 			else if (e.Item.ItemType == ListItemType.Footer)
@@ -943,7 +952,7 @@ namespace Telerik.Lists.WebControls.Admin
 				col4.ButtonType = ButtonType.Link;
 				col4.DeleteText = Resources.Messages.Delete;
 				col4.ShowDeleteButton = true;
-				grid.Columns.Add(col4);
+				grid.Columns.Insert(0, col4);
 
 				li.Controls.Add(grid);
 				container.Controls.Add(ul);
@@ -1144,7 +1153,11 @@ namespace Telerik.Lists.WebControls.Admin
 			public void InstantiateIn(Control container)
 			{
 				PermissionSet ps = new PermissionSet();
+				ps.ID = "PermissionSet1";
 				container.Controls.Add(ps);
+				MessageControl message = new MessageControl();
+				message.ID = "message";
+				container.Controls.Add(message);
 			}
 		}
 
@@ -1201,7 +1214,7 @@ namespace Telerik.Lists.WebControls.Admin
 				{
 					if(emptyWindow ==null)
 					{
-						emptyWindow = (PlaceHolder)FindRequiredControl<Control>("emptyWindow");
+						emptyWindow = (PlaceHolder)FindOptionalControl<Control>("emptyWindow");
 					}
 					return emptyWindow; 
 				}
@@ -1213,7 +1226,7 @@ namespace Telerik.Lists.WebControls.Admin
 				{
 					if (createNewEmpty == null)
 					{
-						createNewEmpty = (IButtonControl)FindRequiredControl<Control>("createNewEmpty");
+						createNewEmpty = (IButtonControl)FindOptionalControl<Control>("createNewEmpty");
 					}
 					return createNewEmpty;
 				}
@@ -1292,7 +1305,7 @@ namespace Telerik.Lists.WebControls.Admin
 				get { 
 					if(toolsAllPanel == null)
 					{	
-						toolsAllPanel = FindRequiredControl<HtmlGenericControl>("pnlToolsAll");
+						toolsAllPanel = FindOptionalControl<HtmlGenericControl>("pnlToolsAll");
 					}
 					return toolsAllPanel; 
 				}
@@ -1383,7 +1396,7 @@ namespace Telerik.Lists.WebControls.Admin
 				{ 
 					if(backToAllListsPanel == null)
 					{	
-						backToAllListsPanel = FindRequiredControl<HtmlGenericControl>("pnlBackToAllLists");
+						backToAllListsPanel = FindOptionalControl<HtmlGenericControl>("pnlBackToAllLists");
 					}
 					return backToAllListsPanel; 
 				}

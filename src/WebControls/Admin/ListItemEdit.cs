@@ -215,7 +215,8 @@ namespace Telerik.Lists.WebControls.Admin
                 CancelButton.NavigateUrl = this.CreateHostViewCommand<ListItemsAll<AllListsView>>(listId.ToString());
 
             //initialize the list name text box
-            Headline.Text = item.Headline;
+            if (Headline != null)
+                Headline.Text = item.Headline;
             // Stored content keeps links in an unresolved form; resolving them to URLs here lets
             // the editor show working links, and SaveListItem turns them back.
             if (item.HasDynamicLinks)
@@ -299,7 +300,8 @@ namespace Telerik.Lists.WebControls.Admin
         /// </summary>
         protected virtual void SaveListItem()
         {
-            item.Headline = Headline.Text;
+            if (Headline != null)
+                item.Headline = Headline.Text;
             // Links are unresolved before storing, the opposite of the conversion done when
             // loading the editor.
             item.Content = Telerik.Cms.Web.LinkParser.UnresolveLinks(Content.Content);

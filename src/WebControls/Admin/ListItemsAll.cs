@@ -75,7 +75,7 @@ namespace Telerik.Lists.WebControls.Admin
         /// <value>The title.</value>
         public override string Title
         {
-            get { return List.Name; }
+            get { return List != null ? List.Name : base.Title; }
             set
             {
                 base.Title = value;

@@ -125,11 +125,10 @@ namespace Telerik.Lists.WebControls.Admin
 		/// </summary>
 		protected override void CreateViews()
 		{
-			// The "all" view is registered first. The permissions view is registered under the
-			// DM_Permissions constant, so the command links built with that constant resolve to
-			// it.
+			// The "all" view is registered first, then the permissions view, each with its title
+			// and description keys.
 			base.AddView<AllListsView>(null, "CommandPanel_AllLists_Title", "CommandPanel_AllLists_Desc", "all", Resources.Messages.ResourceManager);
-			base.AddView<PermissionsView<ListsControlPanel>>(null, ListsControlPanel.DM_Permissions, "CommandPanel_Permissions_Desc", "globalPerm", Resources.Messages.ResourceManager);
+			base.AddView<PermissionsView<ListsControlPanel>>(null, "CommandPanel_Permissions_Title", "CommandPanel_Permissions_Desc", "globalPerm", Resources.Messages.ResourceManager);
 		}
 
         protected override void OnPreRender(System.EventArgs e)
