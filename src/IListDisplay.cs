@@ -3,7 +3,7 @@ using System;
 namespace Telerik.Lists
 {
     /// <summary>
-    /// Graph dependency
+    /// A control that displays lists of one provider.
     /// </summary>
     public interface IListDisplay
     {

@@ -368,14 +368,14 @@ namespace Telerik.Lists
 
         public IPersonalizationSetting CreateSettingPanel()
         {
-            Telerik.Lists.WebControls.Admin.ListModulePersonalizationSetting lists = new ListModulePersonalizationSetting();
+            Telerik.Lists.WebControls.Admin.ListModulePersonalizationSetting settingPanel = new ListModulePersonalizationSetting();
 
-            lists.ModuleName = this.Name;
+            settingPanel.ModuleName = this.Name;
             Telerik.Lists.Configuration.SectionHandler section = Telerik.Lists.Configuration.ConfigHelper.Handler;
-            lists.SettingOrder = section.SettingOrder;
-            lists.TemplatePath = section.SettingTemplate;
+            settingPanel.SettingOrder = section.SettingOrder;
+            settingPanel.TemplatePath = section.SettingTemplate;
 
-            return lists;
+            return settingPanel;
         }
 
         #endregion

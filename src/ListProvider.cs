@@ -39,7 +39,7 @@ namespace Telerik.Lists
 		public abstract string GetVariable(string name);
 		public abstract string GetVariable(string name, bool global);
 		public abstract void SetVariable(string name, string value);
-		public abstract void SetVariable(string name, string value, bool globa);
+		public abstract void SetVariable(string name, string value, bool global);
 
 		public abstract string Application { get; }
 

@@ -8,8 +8,8 @@ namespace Telerik.Lists
 	[AttributeUsage(AttributeTargets.Property)]
 	internal class WebSysTemplate : EmbeddedTemplateAttribute
 	{
-		public WebSysTemplate(string resourceName, string description, string defaultExtPaht, bool isFrontEnd, string lastModified)
-			:base(resourceName, description, defaultExtPaht, isFrontEnd, lastModified)
+		public WebSysTemplate(string resourceName, string description, string defaultExternalPath, bool isFrontEnd, string lastModified)
+			:base(resourceName, description, defaultExternalPath, isFrontEnd, lastModified)
 		{
 		}
 

@@ -128,10 +128,10 @@ namespace Telerik.Lists.Design
 			{
 				// Returns an empty string rather than null when no path has been stored, so
 				// callers can pass it directly to path APIs.
-				object obj2 = this.ViewState["ItemTemplatePath"];
-				if (obj2 != null)
+				object path = this.ViewState["ItemTemplatePath"];
+				if (path != null)
 				{
-					return (string)obj2;
+					return (string)path;
 				}
 				return string.Empty;
 			}

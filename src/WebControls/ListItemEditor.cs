@@ -356,12 +356,12 @@ namespace Telerik.Lists.WebControls
 				save.Controls.Add(saveButtonLiteral);
 				listItem.Controls.Add(save);
 
-				Button saveButton = new Button();
-				saveButton.ID = "cancelButton";
+				Button cancel = new Button();
+				cancel.ID = "cancelButton";
 				// Cancel skips validation so the user can leave with empty required fields.
-				saveButton.CausesValidation = false;
-				saveButton.Text = Messages.Cancel;
-				listItem.Controls.Add(saveButton);
+				cancel.CausesValidation = false;
+				cancel.Text = Messages.Cancel;
+				listItem.Controls.Add(cancel);
 
 				root.Controls.Add(listElement);
 

@@ -106,20 +106,20 @@ namespace Telerik.Lists.WebControls.Admin
 
 		void SetTitle()
 		{
-			IListItem list = null;
+			IListItem item = null;
 			if (selectedItemId != Guid.Empty)
 			{
-				list = manager.GetListItem(selectedItemId);
+				item = manager.GetListItem(selectedItemId);
 			}
-			if (list != null)
+			if (item != null)
 			{
 				switch (mode)
 				{
 					case DisplayMode.EditItem:
-						tlt = Resources.Messages.ModuleTitle + " > " + string.Format(Resources.Messages.EditItem, list.Headline);
+						tlt = Resources.Messages.ModuleTitle + " > " + string.Format(Resources.Messages.EditItem, item.Headline);
 						break;
 					case DisplayMode.EditList:
-						tlt = Resources.Messages.ModuleTitle + " > " + string.Format(Resources.Messages.EditListItem, list.Headline);
+						tlt = Resources.Messages.ModuleTitle + " > " + string.Format(Resources.Messages.EditListItem, item.Headline);
 						break;
 				}
 			}
@@ -760,7 +760,7 @@ namespace Telerik.Lists.WebControls.Admin
 
 		void ListItems_ItemDataBound(object sender, RepeaterItemEventArgs e)
 		{
-			Repeater list = (Repeater)sender;
+			Repeater repeater = (Repeater)sender;
 			if (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem)
 			{
 				WebControl up = (WebControl)e.Item.FindControl("up");
@@ -786,7 +786,7 @@ namespace Telerik.Lists.WebControls.Admin
 				down.Enabled = false;
 				if (e.Item.ItemIndex > 0)
 				{
-					WebControl prv = (WebControl)list.Items[e.Item.ItemIndex - 1].FindControl("down");
+					WebControl prv = (WebControl)repeater.Items[e.Item.ItemIndex - 1].FindControl("down");
 					prv.Enabled = true;
 				}
 				Control buttons = e.Item.FindControl("buttons");
@@ -1045,17 +1045,17 @@ namespace Telerik.Lists.WebControls.Admin
 					HtmlGenericControl list = new HtmlGenericControl("dl");
 					container.Controls.Add(list);
 					HtmlGenericControl defTitle = new HtmlGenericControl("dt");
-					Label text = new Label();
-					text.ID = "Headline";
-					text.DataBinding += new EventHandler(ItemTemplate_DataBinding);
-					defTitle.Controls.Add(text);
+					Label headline = new Label();
+					headline.ID = "Headline";
+					headline.DataBinding += new EventHandler(ItemTemplate_DataBinding);
+					defTitle.Controls.Add(headline);
 					container.Controls.Add(defTitle);
 
 					HtmlGenericControl defText = new HtmlGenericControl("dd");
-					Label text2 = new Label();
-					text2.ID = "Content";
-					text2.DataBinding += new EventHandler(ItemTemplate_DataBinding);
-					defText.Controls.Add(text2);
+					Label content = new Label();
+					content.ID = "Content";
+					content.DataBinding += new EventHandler(ItemTemplate_DataBinding);
+					defText.Controls.Add(content);
 					container.Controls.Add(defText);
 
 					HtmlGenericControl defActions = new HtmlGenericControl("dd");
@@ -1238,7 +1238,7 @@ namespace Telerik.Lists.WebControls.Admin
 			{
 				if (optionalControls)
 				{
-					msgCtrl = FindOptionalControl<MessageControl>("messageControl");
+					msgCtrl = (MessageControl)FindOptionalControl<MessageControl>("messageControl");
 					optionalControls = false;
 				}
 			}

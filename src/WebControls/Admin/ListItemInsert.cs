@@ -17,7 +17,7 @@ namespace Telerik.Lists.WebControls.Admin
     public class ListItemInsert<THost> : ViewModeControl<THost> where THost : AllListsView
     {
         public const string ListItemInsertTemplateName = "Telerik.Lists.Resources.ControlTemplates.Backend.ListItemInsert.ascx";
-        private string messsage = string.Empty;
+        private string message = string.Empty;
         private string layoutTemplatePath;
         private MessageMode messageMode;
         private Guid listId = Guid.Empty;
@@ -315,9 +315,9 @@ namespace Telerik.Lists.WebControls.Admin
             base.OnPreRender(e);
             // Only overwrites the message control when there is text, so a message set by an item
             // command during the postback is kept.
-            if (!String.IsNullOrEmpty(messsage) && messsage.Length > 0 && Container != null)
+            if (!String.IsNullOrEmpty(message) && message.Length > 0 && Container != null)
             {
-                Message1.Message = messsage;
+                Message1.Message = message;
                 Message1.Mode = messageMode;
             }
         }

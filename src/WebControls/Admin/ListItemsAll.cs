@@ -312,7 +312,7 @@ namespace Telerik.Lists.WebControls.Admin
         /// <param name="e">The <see cref="System.Web.UI.WebControls.RepeaterCommandEventArgs"/> instance containing the event data.</param>
         private void ListItems_ItemCommand(object sender, RepeaterCommandEventArgs e)
         {
-            Repeater rptPromoBlocks = (Repeater)sender;
+            Repeater repeater = (Repeater)sender;
 
             switch (e.CommandName)
             {
@@ -329,7 +329,7 @@ namespace Telerik.Lists.WebControls.Admin
                         Host.Manager.DeleteListItem(new Guid(e.CommandArgument.ToString()));
                         // Rebinding refreshes the rows after the delete. It also re-runs the
                         // reorder button logic.
-                        rptPromoBlocks.DataBind();
+                        repeater.DataBind();
                         Message1.Message = string.Format(Resources.Messages.ItemDeleted_Message, item.Headline);
                     }
                     break;
@@ -340,7 +340,7 @@ namespace Telerik.Lists.WebControls.Admin
                         // The headline is read after the move. The item still exists, so the
                         // lookup by id succeeds.
                         Host.Manager.MoveItemUp(new Guid(e.CommandArgument.ToString()));
-                        rptPromoBlocks.DataBind();
+                        repeater.DataBind();
                         Message1.Message = string.Format(Resources.Messages.ItemMoveUp_Message,
                             Host.Manager.GetListItem(new Guid(e.CommandArgument.ToString())).Headline);
                     }
@@ -350,7 +350,7 @@ namespace Telerik.Lists.WebControls.Admin
                     if (Host.Manager.GetPermission(CrudRights.Modify).CheckDemand() || Host.Manager.GetPermission(listId, CrudRights.Create).CheckDemand())
                     {
                         Host.Manager.MoveItemDown(new Guid(e.CommandArgument.ToString()));
-                        rptPromoBlocks.DataBind();
+                        repeater.DataBind();
                         Message1.Message = string.Format(Resources.Messages.ItemMoveDown_Message,
                             Host.Manager.GetListItem(new Guid(e.CommandArgument.ToString())).Headline);
                     }
@@ -368,7 +368,7 @@ namespace Telerik.Lists.WebControls.Admin
         /// <param name="e">The <see cref="System.Web.UI.WebControls.RepeaterItemEventArgs"/> instance containing the event data.</param>
         private void ListItems_ItemDataBound(object sender, RepeaterItemEventArgs e)
         {
-            Repeater rptPromoBlocks = (Repeater)sender;
+            Repeater repeater = (Repeater)sender;
 
 				// Only data rows get per-item buttons. Header and footer rows get the add-item
 				// links instead.
@@ -423,7 +423,7 @@ namespace Telerik.Lists.WebControls.Admin
 
                         if (e.Item.ItemIndex > 0)
                         {
-                            WebControl downPrevious = (WebControl)rptPromoBlocks.Items[e.Item.ItemIndex - 1].FindControl("down");
+                            WebControl downPrevious = (WebControl)repeater.Items[e.Item.ItemIndex - 1].FindControl("down");
                             downPrevious.Enabled = true;
                         }
                     }

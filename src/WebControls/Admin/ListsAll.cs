@@ -15,7 +15,7 @@ namespace Telerik.Lists.WebControls.Admin
     public class ListsAll<THost> : ViewModeControl<THost> where THost : AllListsView
     {
         public const string AllListsTemplateName = "Telerik.Lists.Resources.ControlTemplates.Backend.ListsAll.ascx";
-        private string messsage = string.Empty;
+        private string message = string.Empty;
         private string layoutTemplatePath;
         private MessageMode messageMode;
 
@@ -137,9 +137,9 @@ namespace Telerik.Lists.WebControls.Admin
             Grid.DataKeyNames = new string[] { "ID" };
             Grid.DataSourceID = dataSource.ID;
             Grid.RowDataBound += new GridViewRowEventHandler(Grid_RowDataBound);
-            if (!String.IsNullOrEmpty(messsage) && Message1 != null)
+            if (!String.IsNullOrEmpty(message) && Message1 != null)
             {
-                Message1.Message = messsage;
+                Message1.Message = message;
             }
 
             if (CreateNewEmpty != null)
@@ -151,9 +151,9 @@ namespace Telerik.Lists.WebControls.Admin
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            if (messsage.Length > 0 && Container != null)
+            if (message.Length > 0 && Container != null)
             {
-                Message1.Message = messsage;
+                Message1.Message = message;
                 Message1.Mode = messageMode;
             }
             if (EmptyWindow != null)

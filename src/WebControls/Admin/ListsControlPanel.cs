@@ -167,15 +167,15 @@ namespace Telerik.Lists.WebControls.Admin
 		{
 			// Only providers the current user may view are listed. A user without View rights on
 			// any provider gets an empty array.
-			List<string> perms = new List<string>();
+			List<string> providerNames = new List<string>();
 			GlobalPermission gp;
 			foreach (ProviderSettings pr in ConfigHelper.Handler.Providers)
 			{
 				gp = new GlobalPermission((GlobalPermissions)ListManager.SecurityRoots[pr.Name], CrudRights.View);
 				if (gp.CheckDemand())
-					perms.Add(pr.Name);
+					providerNames.Add(pr.Name);
 			}
-			return perms.ToArray();
+			return providerNames.ToArray();
 		}
 
 		/// <summary>

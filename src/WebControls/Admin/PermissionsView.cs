@@ -121,7 +121,7 @@ namespace Telerik.Lists.WebControls.Admin
 
             // The ChangePermissions right decides whether the permission set can be edited. Users
             // without it see it read-only.
-            GlobalPermission readOnlyPermission = GetPermission(CrudRights.ChangePermissions);
+            GlobalPermission changePermission = GetPermission(CrudRights.ChangePermissions);
 
             // The handler is attached on every initialization so that postbacks from the
             // permission set reach it.
@@ -145,7 +145,7 @@ namespace Telerik.Lists.WebControls.Admin
             // The permission item is assigned before Enabled is set, so the control shows the
             // current provider's permissions even when it is disabled.
             PermSet.Item = GetPermissions();
-            PermSet.Enabled = readOnlyPermission.CheckDemand();
+            PermSet.Enabled = changePermission.CheckDemand();
         }
         
         protected override void OnPreRender(EventArgs e)
