@@ -105,7 +105,7 @@ namespace Telerik.Lists
 		{
 			get
 			{
-				return "Lists";
+				return ListModule.ModuleName;
 			}
 		}
 

@@ -1614,8 +1614,7 @@ namespace Telerik.Lists.WebControls
                 {
                     get
                     {
-                        IList items = new Items(this);
-                        return items;
+                        return new Items(this);
                     }
                 }
             }

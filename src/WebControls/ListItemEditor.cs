@@ -449,7 +449,7 @@ namespace Telerik.Lists.WebControls
 				get
 				{
 					if (content == null)
-						content = (RadEditor)FindRequiredControl<RadEditor>("content");
+						content = FindRequiredControl<RadEditor>("content");
 					return content;
 				}
 			}

@@ -260,7 +260,7 @@ namespace Telerik.Lists.WebControls
 			// Setup template
 
 			// Show selector only if there is more than one provider
-			ListControl ddl = (ListControl)cntDialog.ProvidersList;
+			ListControl ddl = cntDialog.ProvidersList;
 			if (arr != null)
 			{
 				foreach (string provider in arr)

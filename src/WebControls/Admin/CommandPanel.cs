@@ -104,7 +104,7 @@ namespace Telerik.Lists.WebControls.Admin
             if (string.IsNullOrEmpty(providerName))
             {
                 this.providerName =
-                    PersonalizationManager.DefaultInstance.GetModuleValue<string>("defaultProvider", "Lists");
+                    PersonalizationManager.DefaultInstance.GetModuleValue<string>("defaultProvider", ListModule.ModuleName);
             }
 
             string[] coll = null;
@@ -218,7 +218,7 @@ namespace Telerik.Lists.WebControls.Admin
             ctnCommandPanel.AllListsButton.Command +=
                 new CommandEventHandler(this.Button_Command);
 
-            var modeControl = (ControlPanel)(IControlPanel)this.ControlPanel;
+            var modeControl = (ControlPanel)this.ControlPanel;
             // The CSS marker is set only when the button is a LinkButton; other button types keep
             // their own styling.
             if (ctnCommandPanel.AllListsButton is LinkButton && modeControl.Mode == Admin.ControlPanel.DisplayMode.AllLists)
@@ -271,7 +271,7 @@ namespace Telerik.Lists.WebControls.Admin
             // The list-changed handler is attached on every load, and it rebuilds the panel so the
             // repeater shows the current lists.
             base.OnLoad(e);
-            ((ControlPanel)(IControlPanel)ControlPanel).ListChanged += new EventHandler<EventArgs>(ctrlPnl_ListChanged);
+            ((ControlPanel)ControlPanel).ListChanged += new EventHandler<EventArgs>(ctrlPnl_ListChanged);
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace Telerik.Lists.WebControls.Admin
             // the query string on a postback; the property drops the old provider's template.
             this.ProviderName = ((ListControl)sender).SelectedValue;
 
-            ((ControlPanel)(IControlPanel)this.ControlPanel).ProviderName = providerName;
+            ((ControlPanel)this.ControlPanel).ProviderName = providerName;
             
             // The rebuild repopulates the dropdown and the commands for the newly selected
             // provider.
@@ -343,7 +343,7 @@ namespace Telerik.Lists.WebControls.Admin
 		/// <param name="e">An CommandEventArgs object that contains the event data.</param>
 		private void Button_Command(object s, CommandEventArgs e)
 		{
-            var panel = (ControlPanel)(IControlPanel)ControlPanel;
+            var panel = (ControlPanel)ControlPanel;
 
 			switch (e.CommandName)
 			{

@@ -1238,7 +1238,7 @@ namespace Telerik.Lists.WebControls.Admin
 			{
 				if (optionalControls)
 				{
-					msgCtrl = (MessageControl)FindOptionalControl<MessageControl>("messageControl");
+					msgCtrl = FindOptionalControl<MessageControl>("messageControl");
 					optionalControls = false;
 				}
 			}
@@ -1409,7 +1409,7 @@ namespace Telerik.Lists.WebControls.Admin
 					backButton2 = (IButtonControl)FindOptionalControl<Control>("backButton2");
 					listName = (ITextControl)FindOptionalControl<Control>("listName");
 					itemHeadline = (ITextControl)FindOptionalControl<Control>("itemHeadline");
-					msgCtrl = (MessageControl)FindOptionalControl<MessageControl>("messageControl");
+					msgCtrl = FindOptionalControl<MessageControl>("messageControl");
 					optionalLoaded = true;
 				}
 			}

@@ -189,7 +189,7 @@ namespace Telerik.Lists.WebControls.Admin
         {
             get
             {
-                return (HtmlGenericControl)Container.GetControl<HtmlGenericControl>("pnlBackToAllLists", true);
+                return Container.GetControl<HtmlGenericControl>("pnlBackToAllLists", true);
             }
         }
 

@@ -156,7 +156,7 @@ namespace Telerik.Lists.WebControls.Admin
             
             if (String.IsNullOrEmpty(providerName))
             {
-                providerName = PersonalizationManager.DefaultInstance.GetModuleValue<string>("defaultProvider", "Lists");
+                providerName = PersonalizationManager.DefaultInstance.GetModuleValue<string>("defaultProvider", ListModule.ModuleName);
             }
             string[] sources = null;
             // The array is sized for all providers, but only visible ones are filled, so trailing
